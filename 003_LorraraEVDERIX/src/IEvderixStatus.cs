@@ -1,0 +1,7 @@
+namespace Lorrara.EVDERIX
+{
+    public interface IEvderixStatus
+    {
+        string GetStatus();
+    }
+}

@@ -1,0 +1,9 @@
+using Lorrara.EVDERIX.Lib;
+
+namespace Lorrara.EVDERIX
+{
+    public interface IHRFAction
+    {
+        byte[] execute(IHRFDeviceController instanceController, byte[] data);
+    }
+}

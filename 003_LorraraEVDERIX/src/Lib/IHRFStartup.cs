@@ -1,0 +1,7 @@
+namespace Lorrara.EVDERIX.Lib
+{
+    public interface IHRFStartup
+    {
+        void init(IHRFDeviceController instanceController);
+    }
+}

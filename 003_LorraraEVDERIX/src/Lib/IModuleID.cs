@@ -1,0 +1,9 @@
+namespace Lorrara.EVDERIX.Lib
+{
+    public interface IModuleID
+    {
+        string getId();
+        string getNome();
+        string getDeviceType();
+    }
+}

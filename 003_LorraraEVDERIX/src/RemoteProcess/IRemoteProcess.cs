@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace Lorrara.EVDERIX.RemoteProcess
+{
+    [ServiceContract]
+    public interface IRemoteProcess
+    {
+        [OperationContract]
+        DataResponse execute(DataRequest dataRequest);
+    }
+}

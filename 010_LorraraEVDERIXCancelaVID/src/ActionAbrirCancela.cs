@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Lorrara.EVDERIX.Lib;
+
+namespace Lorrara.EVDERIX.CancelaVID
+{
+    [EVDERIXAction(name = "ABRIR_CANCELA")]
+    public class ActionAbrirCancela : IHRFAction
+    {
+        #region Implementação de IHRFAction
+
+        public byte[] execute(IHRFDeviceController instanceController, byte[] data)
+        {
+            var worker = new EVDERIXDeviceFactory<HttpWorker>().getDevice(instanceController, data, false);
+
+            worker.AbrirCancela();
+
+             // monta no formato padrão XML, response Ok
+            return XMLTools.createSuccessResponse(new Dictionary<string, string>());
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,3 @@
+namespace Lorrara.EVDERIX.Clp.HI.DIO605
+{
+}

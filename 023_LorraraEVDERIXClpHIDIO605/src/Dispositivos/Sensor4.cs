@@ -1,0 +1,15 @@
+using Lorrara.EVDERIX.Lib.Base.Atributos;
+
+namespace Lorrara.EVDERIX.Clp.HI.DIO605.Dispositivos
+{
+	[EVDERIXDeviceType(DeviceType = "SENSOR")]
+	public class Sensor4 : SensorImpl
+	{
+		public override StatusSensor GetStatus()
+		{
+			// Reads one value at the configured address for this sensor; ParseStatusSensor looks
+			// only at the first element.
+			return ParseStatusSensor(_modbusIp.Get(_modbusIp.Config.EndSensor4, 1));
+		}
+	}
+}

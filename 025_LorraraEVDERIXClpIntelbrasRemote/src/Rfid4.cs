@@ -1,0 +1,25 @@
+using Lorrara.EVDERIX.Lib;
+using System.Collections.Generic;
+
+namespace Lorrara.EVDERIX.Clp.IntelbrasRemote
+{
+    /// <summary>
+    /// Reader "Rfid4"; the command delegates to LerRfid.
+    /// </summary>
+    [EVDERIXDeviceType(DeviceType = "LEITOR_RFID")]
+    public class Rfid4 : IntelbrasRemoteRFID
+    {
+        public override string GetDeviceName()
+        {
+            return "Rfid4";
+        }
+
+        [EVDERIXCommand]
+        [EVDERIXCmdResponseParams(new object[] { "tag_presente", "tag", "result" })]
+        [EVDERIXCmdRequestParams(new object[] { })]
+        public IDictionary<string, string> lerRFID()
+        {
+            return LerRfid();
+        }
+    }
+}

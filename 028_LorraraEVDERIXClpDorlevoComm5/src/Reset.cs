@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace Lorrara.EVDERIX.Clp.Dorlevo.Comm5
+{
+    [EVDERIXDeviceType(DeviceType = "RESET")]
+    public class Reset : Comm5
+    {
+        public override string GetStatus()
+        {
+            return null;
+        }
+
+        public override string GetDeviceName()
+        {
+            return "Reset";
+        }
+
+        [EVDERIXCommand]
+        [EVDERIXCmdRequestParams()]
+        [EVDERIXCmdResponseParams("result")]
+        public IDictionary<string, string> reset()
+        {
+            var resposta = new Dictionary<string, string>();
+            // A fresh Cancela bound to the same gateway is used, so reset runs the same
+            // close-with-crush-wait logic and always returns OK even if the barrier stays open.
+            var cancela = new Cancela();
+            cancela.SetModbus(this.ModbusIp);
+            cancela.Fechar();
+            resposta.Add("result", "OK");
+            return resposta;
+        }
+    }
+}

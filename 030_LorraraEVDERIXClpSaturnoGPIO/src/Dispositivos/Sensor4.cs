@@ -1,0 +1,24 @@
+using Lorrara.EVDERIX.Lib;
+
+namespace Lorrara.EVDERIX.Clp.SaturnoGPIO.Dispositivos
+{
+    [EVDERIXDeviceTypeAttribute(DeviceType = "SENSOR")]
+    public class Sensor4 : SensorSaturnoGPIO
+    {
+        /// <summary>
+        /// The device name is the key that device_id must match.
+        /// </summary>
+        public override string GetDeviceName()
+        {
+            return "Sensor_4";
+        }
+
+        /// <summary>
+        /// Reads bit 4 of the status byte.
+        /// </summary>
+        public override int GetPosicao()
+        {
+            return 4;
+        }
+    }
+}

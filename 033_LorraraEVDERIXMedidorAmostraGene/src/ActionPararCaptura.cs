@@ -1,0 +1,27 @@
+using Lorrara.EVDERIX.Lib;
+using System;
+using System.Collections.Generic;
+
+namespace Lorrara.EVDERIX.MedidorAmostra.Generico
+{
+    [EVDERIXActionAttribute(name = "PARAR_CAPTURA")]
+    public class ActionPararCaptura : IHRFAction
+    {
+
+        public byte[] execute(IHRFDeviceController instanceController, byte[] data)
+        {
+            if (XMLTools.extractStringParam(data, "device_id") == String.Empty)
+            {
+                return XMLTools.createErrorResponse("Dispositivo não informado");
+            }
+
+            Dictionary<String, String> values = new Dictionary<String, String>();
+
+            var reader = new EVDERIXDeviceFactory<GenericReader>().getDevice(instanceController, data);
+
+            values["status"] = "OK";
+
+            return XMLTools.createSuccessResponse(values);
+        }
+    }
+}
