@@ -10,7 +10,7 @@ namespace Lorrara.EVDERIX
     /// <summary>
     /// Methods marked with this are listed as actions by IHRFDevice.fillActions.
     /// </summary>
-    public class EVDERIXCommand: Attribute
+    public class EVDERIXCommandAttribute: Attribute
     { }
 
     /// <summary>

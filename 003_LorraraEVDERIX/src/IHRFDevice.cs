@@ -68,7 +68,7 @@ namespace Lorrara.EVDERIX
 
                 // Only attributes declared on the method itself count, so an override without its
                 // own EVDERIXCommand is not listed; overloads each add an action with the same id.
-                if (Attribute.IsDefined(methodInfo, typeof(EVDERIXCommand), false))
+                if (Attribute.IsDefined(methodInfo, typeof(EVDERIXCommandAttribute), false))
                 {
                     XmlElement elemAction = doc.CreateElement("action");
                     elemAction.SetAttribute("id", methodInfo.Name);

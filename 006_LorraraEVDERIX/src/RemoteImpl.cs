@@ -85,7 +85,7 @@ namespace Lorrara.EVDERIX
                                 }
                             }
                         }
-                        else if (WebOperationContext.Current.IncomingRequest.ContentType == null || WebOperationContext.Current.IncomingRequest.ContentType == "application/json" || WebOperationContext.Current.IncomingRequest.ContentType == "text/plain")
+                        else if (WebOperationContext.Current.IncomingRequest.ContentType == null || sc.Headers.ContentType.MediaType == "application/json" || sc.Headers.ContentType.MediaType == "text/plain")
                         {
                             content = sc.ReadAsStringAsync().Result;
                         }

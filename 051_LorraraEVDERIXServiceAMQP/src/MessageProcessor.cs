@@ -25,7 +25,7 @@ namespace Lorrara.EVDERIX.Service.AMQP
             // Obs "_RESPONSE"
             var target = new Target { Address = destination.Replace("_REQUEST", "_RESPONSE"), Dynamic = false, Capabilities = new Symbol[] { new Symbol("queue") } };
 
-            var session = connection.CreateSession();
+            var session = ((IConnection)connection).CreateSession();
             var sender = session.CreateSender("sender-link", target, null);
 
             if (Opcoes.Instance.TraceAMQPEvents)
@@ -70,6 +70,8 @@ namespace Lorrara.EVDERIX.Service.AMQP
                 // otherwise deserialization throws and the error reply is sent.
                 if (obj.parameters != null)
                     paramsXml = JsonConvert.DeserializeObject<Dictionary<string, string>>(obj.parameters.ToString());
+                if (deviceId != null)
+                    (paramsXml = paramsXml ?? new Dictionary<string, string>())["device_id"] = deviceId;
 
                 var results = ModuleFactory.GetInstance().Execute(moduleId, commandName, XMLTools.GetParamXml(paramsXml));
 

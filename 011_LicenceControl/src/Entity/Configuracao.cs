@@ -30,7 +30,7 @@ namespace LicenceControl.Entity
         public string CaminhoLicenca { get; set; }
 
         /// <summary>
-        /// Kept in the file. Requests always use the fixed base address.
+        /// Base address of the licence server's requests; the fixed address is used when it is empty.
         /// </summary>
         [XmlElement()]
         public string UrlMus { get; set; }

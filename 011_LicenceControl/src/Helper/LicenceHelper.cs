@@ -563,7 +563,7 @@ namespace LicenceControl.Helper
                 client.Timeout = TimeSpan.FromSeconds(5);
                 // Appends the host, OS user and local IP to every request. The parameters always
                 // start with '?', so '&' is a valid join.
-                var response = await client.GetAsync(DEFAULT_URL_MUS + action + parameters + "&Host=" + System.Environment.MachineName + "&UserName=" + System.Environment.UserName + "&IpLocal=" + Util.GetIP());
+                var response = await client.GetAsync((string.IsNullOrEmpty(configuracao.UrlMus) ? DEFAULT_URL_MUS : configuracao.UrlMus) + action + parameters + "&Host=" + System.Environment.MachineName + "&UserName=" + System.Environment.UserName + "&IpLocal=" + Util.GetIP());
                 // Throws HttpRequestException on non-2xx responses. LoadLicenca reads that
                 // exception for the 401 and grace handling.
                 response.EnsureSuccessStatusCode();
