@@ -57,7 +57,7 @@ namespace Lorrara.EVDERIX
             
             string content = null;
 
-            using (StreamContent sc = new StreamContent(pStream))
+            using (StreamContent sc = new StreamContent(pStream ?? Stream.Null))
             {
                 Dictionary<string, string> parametros = new Dictionary<string, string>();
 

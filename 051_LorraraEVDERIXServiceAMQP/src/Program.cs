@@ -8,6 +8,7 @@ using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Web;
 using System.ServiceProcess;
 using System.Text;
@@ -66,7 +67,8 @@ namespace Lorrara.EVDERIX.Service
             host.AddServiceEndpoint(typeof(IRemoteImplRest), rest, ConfigurationManager.AppSettings["RestAddress"])
                 .Behaviors.Add(new WebHttpBehavior());
 
-            host.Authorization.ServiceAuthorizationManager = new BasicAuthorizationManager();
+            foreach (var endpoint in host.Description.Endpoints)
+                BasicAuthorization.Apply(endpoint);
             host.Open();
             foreach (var endpoint in host.Description.Endpoints)
                 Logger.Log("Endpoint: " + endpoint.Address.Uri);
@@ -106,31 +108,78 @@ namespace Lorrara.EVDERIX.Service
     }
 
     /// <summary>
-    /// Once a user exists, every call must carry HTTP Basic credentials that CustomUserNameValidator accepts.
+    /// Once a user exists, every call must carry HTTP Basic credentials that CustomUserNameValidator accepts; else
+    /// it is answered 401. (Mono's WCF calls neither a custom validator for transport Basic nor a
+    /// ServiceAuthorizationManager, so the check wraps each operation.)
     /// </summary>
-    class BasicAuthorizationManager : ServiceAuthorizationManager
+    class BasicAuthorization : IOperationBehavior, IOperationInvoker
     {
-        protected override bool CheckAccessCore(OperationContext operationContext)
+        private IOperationInvoker invoker;
+        private Type returnType;
+
+        public static void Apply(ServiceEndpoint endpoint)
+        {
+            foreach (var operation in endpoint.Contract.Operations)
+                operation.Behaviors.Add(new BasicAuthorization());
+        }
+
+        private static bool Authorized()
         {
             if (UsuarioController.UsuariosAtivos.Count == 0)
                 return true;
 
             object property;
-            var header = operationContext.RequestContext.RequestMessage.Properties.TryGetValue(HttpRequestMessageProperty.Name, out property)
+            var header = OperationContext.Current.IncomingMessageProperties.TryGetValue(HttpRequestMessageProperty.Name, out property)
                 ? ((HttpRequestMessageProperty)property).Headers["Authorization"] : null;
-            if (header != null && header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+            if (header == null || !header.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase))
+                return false;
+            try
             {
-                try
-                {
-                    var credentials = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim())).Split(new[] { ':' }, 2);
-                    new CustomUserNameValidator().Validate(credentials[0], credentials.Length > 1 ? credentials[1] : "");
-                    return true;
-                }
-                catch (Exception)
-                {
-                }
+                var credentials = Encoding.UTF8.GetString(Convert.FromBase64String(header.Substring(6).Trim())).Split(new[] { ':' }, 2);
+                new CustomUserNameValidator().Validate(credentials[0], credentials.Length > 1 ? credentials[1] : "");
+                return true;
             }
-            throw new WebFaultException(System.Net.HttpStatusCode.Unauthorized);
+            catch (Exception)
+            {
+                return false;
+            }
         }
+
+        public object Invoke(object instance, object[] inputs, out object[] outputs)
+        {
+            if (Authorized())
+                return invoker.Invoke(instance, inputs, out outputs);
+
+            WebOperationContext.Current.OutgoingResponse.StatusCode = System.Net.HttpStatusCode.Unauthorized;
+            WebOperationContext.Current.OutgoingResponse.Headers["WWW-Authenticate"] = "Basic realm=\"EVDERIX\"";
+            outputs = new object[0];
+            var error = XMLTools.createErrorResponse("Usuário não autorizado");
+            if (returnType == typeof(Stream))
+                return new MemoryStream(error);
+            if (returnType == typeof(System.Xml.XmlElement))
+                return XMLTools.GetXMLFromBytes(error).DocumentElement;
+            return new RemoteProcess.DataResponse { data = error };
+        }
+
+        public object[] AllocateInputs() { return invoker.AllocateInputs(); }
+
+        public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state) { throw new NotSupportedException(); }
+
+        public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result) { throw new NotSupportedException(); }
+
+        public bool IsSynchronous { get { return true; } }
+
+        public void ApplyDispatchBehavior(OperationDescription operationDescription, DispatchOperation dispatchOperation)
+        {
+            invoker = dispatchOperation.Invoker;
+            returnType = operationDescription.SyncMethod.ReturnType;
+            dispatchOperation.Invoker = this;
+        }
+
+        public void AddBindingParameters(OperationDescription operationDescription, BindingParameterCollection bindingParameters) { }
+
+        public void ApplyClientBehavior(OperationDescription operationDescription, ClientOperation clientOperation) { }
+
+        public void Validate(OperationDescription operationDescription) { }
     }
 }
