@@ -8,7 +8,7 @@ using Lorrara.EVDERIX.Lib;
 
 namespace Lorrara.EVDERIX.OCR.IntelbrasLPRBase
 {
-    public class LPRBaseWorker : Lorrara.EVDERIX.Lib.IHRFDevice
+    public class LPRBaseWorker : Lorrara.EVDERIX.IHRFDevice
     {
 
         public override void setConfig(byte[] data)
