@@ -91,7 +91,10 @@ namespace NetSDKCS
             if (emType == EM_CtrlType.MANUAL_SNAP)
                 channel = Marshal.PtrToStructure<NET_MANUAL_SNAP_PARAMETER>(param).nChannel.ToString();
             else if (emType == EM_CtrlType.ACCESS_OPEN)
-                channel = Marshal.PtrToStructure<NET_CTRL_ACCESS_OPEN>(param).nChannelID + "\t" + Marshal.PtrToStructure<NET_CTRL_ACCESS_OPEN>(param).szUserID;
+            {
+                var open = Marshal.PtrToStructure<NET_CTRL_ACCESS_OPEN>(param);
+                channel = open.nChannelID + "\t" + open.szUserID;
+            }
             else
                 channel = Marshal.PtrToStructure<NET_CTRL_ACCESS_CLOSE>(param).nChannelID.ToString();
             string answer;
@@ -209,7 +212,7 @@ namespace NetSDKCS
                 string answer;
                 if (Request("LOGIN\t" + user + "\t" + password, 5000, out answer))
                     return true;
-                client.Close();
+                Close();
                 return false;
             }
 
@@ -263,7 +266,9 @@ namespace NetSDKCS
                 }
                 catch (IOException) { }
                 catch (ObjectDisposedException) { }
-                if (!closed && disconnected != null)
+                if (closed || Id == IntPtr.Zero)
+                    return;
+                if (disconnected != null)
                     WithAddress(address => disconnected(Id, address, port, IntPtr.Zero));
                 // Auto reconnect: log in again (and listen again) once the device answers.
                 string answer;
