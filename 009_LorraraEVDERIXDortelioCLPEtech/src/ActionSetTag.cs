@@ -11,6 +11,8 @@ namespace Lorrara.EVDERIX.Dortelio.CLP.Etech
             HttpWorker wtc = new EVDERIXDeviceFactory<HttpWorker>().getDevice(instanceController, data);
 
             IDictionary<string, string> resultDictionary = new Dictionary<string, string>();
+            foreach (var key in new[] { "codigoProcesso", "placa", "finalizaProcesso" })
+                if (data.extractStringParam(key) != null) resultDictionary[key] = data.extractStringParam(key);
 
             // The server must be online first; otherwise neither write nor close is attempted.
             if (!wtc.VerificaStatusServidor())

@@ -2,7 +2,7 @@ using weltetra.reader.api;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using System.Windows.Forms;
+using System.Timers;
 
 namespace Lorrara.EVDERIX.RFID.WelteTraRF1000
 {
@@ -69,8 +69,7 @@ namespace Lorrara.EVDERIX.RFID.WelteTraRF1000
 
             System.Threading.Thread.Sleep(66);
 
-            // Timer ticks every 500 ms; a Windows Forms timer only fires on a thread that pumps
-            // messages.
+            // Timer ticks every 500 ms on a pool thread.
             StartCycler(nMonitorCycle);
         }
 
@@ -197,7 +196,7 @@ namespace Lorrara.EVDERIX.RFID.WelteTraRF1000
             if (cycler == null)
             {
                 cycler = new Timer();
-                cycler.Tick += new EventHandler(OnCycled);
+                cycler.Elapsed += OnCycled;
             }
 
             // A zero or negative interval keeps the previous interval and disables the timer.

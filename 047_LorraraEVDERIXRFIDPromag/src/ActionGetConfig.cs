@@ -2,7 +2,7 @@ using Lorrara.EVDERIX.Lib;
 
 namespace Lorrara.EVDERIX.RFID.Promag
 {
-    [EVDERIX.Lib.EVDERIXAction(name = "GET_CONFIG")]
+    [EVDERIX.EVDERIXAction(name = "GET_CONFIG")]
     public class ActionGetConfig : IHRFAction
     {
         #region EVDERIXCore

@@ -4,7 +4,7 @@ using Lorrara.EVDERIX.Lib;
 
 namespace Lorrara.EVDERIX.RFID.Promag
 {    
-    [EVDERIX.Lib.EVDERIXAction(name = "GET_INFO")]
+    [EVDERIX.EVDERIXAction(name = "GET_INFO")]
     public class ActionGetInfo : IHRFAction
     {
         #region EVDERIXCore

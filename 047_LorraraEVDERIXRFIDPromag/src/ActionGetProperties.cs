@@ -4,7 +4,7 @@ using Lorrara.EVDERIX.Lib;
 
 namespace Lorrara.EVDERIX.RFID.Promag
 {
-    [EVDERIX.Lib.EVDERIXAction(name = "GET_PROPERTIES")]
+    [EVDERIX.EVDERIXAction(name = "GET_PROPERTIES")]
     public class ActionGetProperties : IHRFAction
     {
         /// <summary>

@@ -4,7 +4,7 @@ using Lorrara.EVDERIX.Lib;
 
 namespace Lorrara.EVDERIX.RFID.Promag
 {
-    [EVDERIX.Lib.EVDERIXAction(name = "GET_TAG")]
+    [EVDERIX.EVDERIXAction(name = "GET_TAG")]
     public class ActionGetTag : IHRFAction
     {
         /// <summary>

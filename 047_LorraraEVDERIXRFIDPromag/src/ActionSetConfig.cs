@@ -4,7 +4,7 @@ using Lorrara.EVDERIX.Lib;
 
 namespace Lorrara.EVDERIX.RFID.Promag
 {
-    [EVDERIX.Lib.EVDERIXAction(name = "SET_CONFIG")]
+    [EVDERIX.EVDERIXAction(name = "SET_CONFIG")]
     public class ActionSetConfig : IHRFAction
     {
         #region EVDERIXCore

@@ -4,7 +4,7 @@ using Lorrara.EVDERIX.Lib;
 
 namespace Lorrara.EVDERIX.RFID.Promag
 {
-    [EVDERIX.Lib.EVDERIXAction(name = "SET_TAG")]
+    [EVDERIX.EVDERIXAction(name = "SET_TAG")]
     public class ActionSetTag : IHRFAction
     {
         #region EVDERIXCore

@@ -41,6 +41,12 @@ namespace weltetra.reader.api
             }
         }
 
+        public ReaderEventArgs(ReaderEventKind kind, string message, byte[] packet)
+            : this(kind, packet, packet == null ? 0 : packet.Length)
+        {
+            this.message = message;
+        }
+
         /// <summary>
         /// Copies the first length bytes as they are, without stripping any frame.
         /// </summary>

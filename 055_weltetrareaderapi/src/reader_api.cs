@@ -16,7 +16,8 @@ namespace weltetra.reader.api
         NL_RF100,
         NL_RF1000,
         NL_RF2000,
-        Max
+        Max,
+        UHF900_4 = NL_RF1000
 	}
 
 	public enum PacketType
@@ -24,14 +25,16 @@ namespace weltetra.reader.api
 		Default=0,
         Variable,
         Monitor,
-        Fixed
+        Fixed,
+        ASCII = Default
 	}
 
 	public enum ReadType
 	{
 		Multi=0,
         One,
-        Select
+        Select,
+        SINGLE = One
 	}
 
 	/// <summary>
@@ -59,7 +62,8 @@ namespace weltetra.reader.api
 	{
 		Tcp=0,
         Udp,
-        Serial
+        Serial,
+        EthernetTCP = Tcp
 	}
 
 	/// <summary>
@@ -106,7 +110,17 @@ namespace weltetra.reader.api
         ChannelNumber,
         FHSS,
         SetPower,
-        SetAntennaState
+        SetAntennaState,
+        MonitoringResume,
+        MonitoringStop,
+        InvokeRequired,
+        ResetDone,
+        SetParameterSucceeded,
+        MonitorStarted = MonitoringResume,
+        MonitorStopped = MonitoringStop,
+        Closed = Disconnected,
+        InventoryAndTagIdResultReceived = TagId,
+        PacketReceived = Command
 	}
 
 	public enum CloseType
@@ -117,7 +131,8 @@ namespace weltetra.reader.api
         ReConnect,
         Timeout,
         FtpFileError,
-        FtpSocketError
+        FtpSocketError,
+        NetworkClosed = Close
 	}
 
 	/// <summary>
@@ -136,7 +151,9 @@ namespace weltetra.reader.api
 	public enum TagType
 	{
 		ISO18000_6B=0,
-        ISO18000_6C_GEN2
+        ISO18000_6C_GEN2,
+        // 055 reads only UHF tags: the one tag type its reader inventories over this protocol.
+        ISO_15693 = ISO18000_6C_GEN2
 	}
 
 	/// <summary>
