@@ -28,5 +28,12 @@ namespace EVDERIX.Tests
                 Assert.Equal(new[] { "CLEAR", "IDENTIFY", "CLEAR", "IDENTIFY" }, reader.Commands);
             }
         }
+
+        [Fact]
+        public void PortThatCannotOpenGivesAnError()
+        {
+            Modules.Execute(Id, "SET_CONFIG", "device_id", "uhf2", "porta", Modules.WorkDir + "/no-such-port");
+            Assert.Contains("Open Comm Port Failed!", Modules.Execute(Id, "GET_TAG", "device_id", "uhf2").Error);
+        }
     }
 }

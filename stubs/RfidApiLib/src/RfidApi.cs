@@ -45,7 +45,6 @@ namespace RfidApiLib
                     buf[count, b] = Convert.ToByte(epc.Substring(b * 2, 2), 16);
                 count++;
             }
-            flag = 1;
             return 0;
         }
 
