@@ -4,8 +4,7 @@ using System.Collections.Generic;
 namespace Lorrara.EVDERIX.RFID.ToledoPcLink7
 {
     /// <summary>
-    /// SetTag leaves the dictionary untouched, so this action always answers success with an empty
-    /// result.
+    /// Writing a tag is not implemented: SetTag answers with that error.
     /// </summary>
     [EVDERIXAction(name = "SET_TAG")]
     public class ActionSetTag : IHRFAction
@@ -14,8 +13,7 @@ namespace Lorrara.EVDERIX.RFID.ToledoPcLink7
         {
             IpReader device = new EVDERIXDeviceFactory<IpReader>().getDevice(instanceController, data);
             IDictionary<string, string> tag = new Dictionary<string, string>();
-            device.SetTag(tag);
-            return XMLTools.createSuccessResponse(tag, null);
+            return device.SetTag(tag);
         }
     }
 }

@@ -101,9 +101,9 @@ namespace Lorrara.EVDERIX.RFID.ToledoPcLink7
             parameters.Add("reset", "0");
         }
 
-        public void SetTag(IDictionary<string, string> dictionary)
+        public byte[] SetTag(IDictionary<string, string> dictionary)
         {
-            XMLTools.createErrorResponse("Não implementado");
+            return XMLTools.createErrorResponse("Não implementado");
         }
 
         /// <summary>

@@ -8,14 +8,14 @@ namespace Lorrara.EVDERIX.Clp.ToledoPcLink7.Dispositivos
     {
         public override EstadoSensorMCA GetStatus(DadosMCA dadosMca)
         {
-            // Digital input 2 maps to a sensor state; any value other than Ligado or Desligado
+            // Digital input 2 maps to a sensor state; any value other than Ativo or Desativado
             // yields Indefinido.
             switch (dadosMca.EstadoEntrada2)
             {
-                case EstadoIOMCA.Ligado:
-                    return EstadoSensorMCA.Ligado;
-                case EstadoIOMCA.Desligado:
-                    return EstadoSensorMCA.Desligado;
+                case EstadoIOMCA.Ativo:
+                    return EstadoSensorMCA.Ocultado;
+                case EstadoIOMCA.Desativado:
+                    return EstadoSensorMCA.Desocultado;
                 default:
                     // Any input state without an explicit mapping here reports Indefinido rather
                     // than throwing.
