@@ -181,7 +181,9 @@ namespace Lorrara.EVDERIX.Clp.ToledoPcLink6
             process.Start();
             process.BeginOutputReadLine();
             // A 10 s limit; a process still running is killed and any partial output is used.
-            process.WaitForExit(10000);
+            // Once exited, the wait without a limit also waits for the end of the redirected output.
+            if (process.WaitForExit(10000))
+                process.WaitForExit();
 
             if (!process.HasExited)
             {

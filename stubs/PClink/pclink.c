@@ -7,29 +7,25 @@
 #include <stdlib.h>
 #include <string.h>
 #include <unistd.h>
-#include <sys/file.h>
 
 static char ips[64][128];
 static int nips;
 
 static const char *dir(void) { const char *d = getenv("PCLINK_DIR"); return d && *d ? d : "/tmp/pclink"; }
 
-static FILE *board(int h, const char *mode)
+static int path(int h, char *p, int n)
 {
-  char p[512];
-  if (h < 0 || h >= nips) return NULL;
-  snprintf(p, sizeof p, "%s/%s", dir(), ips[h]);
-  FILE *f = fopen(p, mode);
-  if (f) flock(fileno(f), *mode == 'r' && !mode[1] ? LOCK_SH : LOCK_EX);
-  return f;
+  if (h < 0 || h >= nips) return 0;
+  snprintf(p, n, "%s/%s", dir(), ips[h]);
+  return 1;
 }
 
 /* -1: no board, 0: no such key, 1: value copied */
 static int get(int h, const char *key, char *val, int n)
 {
-  char line[512];
+  char p[512], line[512];
   int k = strlen(key), found = 0;
-  FILE *f = board(h, "r");
+  FILE *f = path(h, p, sizeof p) ? fopen(p, "r") : NULL;
   if (!f) return -1;
   while (!found && fgets(line, sizeof line, f))
     if (!strncmp(line, key, k) && line[k] == '=') {
@@ -41,22 +37,21 @@ static int get(int h, const char *key, char *val, int n)
   return found;
 }
 
+/* rewrites the board's file whole (a new file renamed over it), so a reader never sees it half written */
 static int set(int h, const char *key, int val)
 {
-  char line[512], buf[8192] = "";
+  char p[512], tmp[540], line[512];
   int k = strlen(key);
-  FILE *f = board(h, "r+");
+  FILE *f = path(h, p, sizeof p) ? fopen(p, "r") : NULL, *t;
   if (!f) return 0;
+  snprintf(tmp, sizeof tmp, "%s.%d", p, getpid());
+  if (!(t = fopen(tmp, "w"))) { fclose(f); return 0; }
   while (fgets(line, sizeof line, f))
-    if (strncmp(line, key, k) || line[k] != '=')
-      strncat(buf, line, sizeof buf - strlen(buf) - 1);
-  snprintf(buf + strlen(buf), sizeof buf - strlen(buf), "%s=%d\n", key, val);
-  rewind(f);
-  fputs(buf, f);
-  fflush(f);
-  ftruncate(fileno(f), ftell(f));
+    if (strncmp(line, key, k) || line[k] != '=') fputs(line, t);
+  fprintf(t, "%s=%d\n", key, val);
   fclose(f);
-  return 1;
+  fclose(t);
+  return rename(tmp, p) == 0;
 }
 
 int Seta_Ip(const char *ip)
