@@ -1,6 +1,4 @@
 using Lorrara.EVDERIX.Lib;
-using Lorrara.EVDERIX.Lib.Dispositivos;
-using Lorrara.EVDERIX.Lib.Log;
 using System;
 using System.Collections.Generic;
 
