@@ -131,9 +131,9 @@ namespace Lorrara.EVDERIX.PainelAlmitec.SecDSDT
                 //sem resolver o problema de bind
                 this._udpServer.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 
-                // Binds to the same endpoint the client sends to, so this must run after
-                // BusUdpConnect has set _ipEndPoint.
-                this._udpServer.Client.Bind(this._ipEndPoint);
+                // Binds the local side (the address the client sends from) on the display's port,
+                // so this must run after BusUdpConnect has connected _udpClient.
+                this._udpServer.Client.Bind(new IPEndPoint(((IPEndPoint)this._udpClient.Client.LocalEndPoint).Address, this._config.Porta));
 
                 this._udpServer.Client.SendTimeout = TIMEOUT_CONEXAO_UDP;
 
