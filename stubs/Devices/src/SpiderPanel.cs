@@ -54,11 +54,11 @@ namespace Devices
                     : Bcc(frame, variant == "spider" ? 2 : 1, end) == frame[end]);
                 lock (this)
                 {
-                    Frames++;
                     if (ok)
                         Show(frame.Skip(head.Length).Take(length).ToList());
                     else
                         Rejected++;
+                    Frames++;
                 }
                 if (answer >= 0 || !ok)
                     s.WriteByte((byte)(ok ? answer : 0x15));
