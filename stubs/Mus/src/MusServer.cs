@@ -33,13 +33,21 @@ namespace Mus
                 HttpListenerContext context;
                 try { context = listener.GetContext(); }
                 catch { return; }
-                var action = context.Request.Url.AbsolutePath.Substring(context.Request.Url.AbsolutePath.LastIndexOf('/') + 1);
-                lock (Calls) Calls.Add(action + context.Request.Url.Query);
-                var body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?><erro><status>ERROR</status><mensagem>Licença recusada: " +
-                                                  action + "</mensagem></erro>");
-                context.Response.ContentType = "application/xml; charset=utf-8";
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                try
+                {
+                    var action = context.Request.Url.AbsolutePath.Substring(context.Request.Url.AbsolutePath.LastIndexOf('/') + 1);
+                    lock (Calls) Calls.Add(action + context.Request.Url.Query);
+                    var body = Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?><erro><status>ERROR</status><mensagem>Licença recusada: " +
+                                                      action + "</mensagem></erro>");
+                    context.Response.ContentType = "application/xml; charset=utf-8";
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+                catch (Exception ex)
+                {
+                    // A caller that gave up before the answer: the next one is still served.
+                    Console.Error.WriteLine("MUS: " + ex.Message);
+                }
             }
         }
 
