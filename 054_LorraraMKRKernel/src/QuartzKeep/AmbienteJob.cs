@@ -30,7 +30,7 @@ namespace Lorrara.MKR.Kernel.QuartzKeep
         /// <summary>
         /// Each run keeps one program alive: it reuses a live process or starts a new one.
         /// </summary>
-        public void Execute(IJobExecutionContext context)
+        public async System.Threading.Tasks.Task Execute(IJobExecutionContext context)
         {
             // Nothing is started while an update is in progress, so an update is not undone by a
             // restart.

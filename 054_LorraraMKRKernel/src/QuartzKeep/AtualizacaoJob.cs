@@ -33,7 +33,7 @@ namespace Lorrara.MKR.Kernel.QuartzKeep
         /// Checks for an update and applies it; every failure after preparation is reported to the
         /// central service.
         /// </summary>
-        public void Execute(IJobExecutionContext context)
+        public async System.Threading.Tasks.Task Execute(IJobExecutionContext context)
         {
 
             CommonsUpdate.Util.LogConsole("executando job de atualização: " + this.Id, null);

@@ -14,7 +14,7 @@ namespace Lorrara.MKR.Kernel.Update
     {
         public const string PATH_DOWNLOAD = "Downloads";
 
-        public const string URL_REPOSITORIO = "http://repo.example:7777/atu/Outros/mkr/";
+        public static string URL_REPOSITORIO = System.Configuration.ConfigurationManager.AppSettings["UrlRepositorio"] ?? "http://repo.example:7777/atu/Outros/mkr/";
         
         public const string ARQUIVO_VERSAO = "versao.ini";
 
@@ -63,6 +63,12 @@ namespace Lorrara.MKR.Kernel.Update
                 version = ini.IniReadValue("versao", "versao");
             }
             return version;
+        }
+
+        public static void SaveVersionLocal(string path, string version)
+        {
+            CreateDirectory(new DirectoryInfo(path));
+            File.WriteAllText(Path.Combine(path, ARQUIVO_VERSAO), "[versao]\r\nversao=" + version + "\r\n");
         }
 
         public static string GetUrl(Ambiente configProcess ) {
@@ -217,8 +223,7 @@ namespace Lorrara.MKR.Kernel.Update
                     File.Copy(CombineInside(CombineInside(process.pathLocal, process.versionServer), f.local), local, true);
                 }
                  
-                File.Copy(Path.Combine(process.pathLocal, ARQUIVO_VERSAO_SERVER),
-                    Path.Combine(process.pathLocal, ARQUIVO_VERSAO), true);
+                SaveVersionLocal(process.pathLocal, process.versionServer);
 
                 return true;
             } catch (Exception ex) {
