@@ -86,6 +86,47 @@ namespace EVDERIX.Tests
             Assert.Contains(execucao.ProcessId.ToString(), File.ReadAllLines(log).Select(l => l.Split('|')[0]));
         }
 
+        private static string[] Pids(string log)
+        {
+            return File.Exists(log) ? File.ReadAllLines(log) : new string[0];
+        }
+
+        private static bool Alive(string pid)
+        {
+            try { return !Process.GetProcessById(int.Parse(pid)).HasExited; } catch (ArgumentException) { return false; }
+        }
+
+        private static void Kill(string log)
+        {
+            foreach (var pid in Pids(log).Where(Alive))
+                Process.GetProcessById(int.Parse(pid)).Kill();
+        }
+
+        [Fact]
+        public void RunningProgramIsAdoptedAfterARestartAndStartedAgainWhenItDies()
+        {
+            var log = Path.Combine(dir, "pids.log");
+            Add(new Ambiente { NmProcess = "longo", Enabled = true, ExecutablePath = Script(Path.Combine(dir, "longo", "prog.sh"), "echo $$ >> " + log + "; exec sleep 30") });
+            try
+            {
+                KeepFactory.Start();
+                WaitFor(() => Pids(log).Length == 1, "the start");
+                KeepFactory.Stop();
+                KeepFactory.Start();
+                Thread.Sleep(2500);
+                Assert.Single(Pids(log));
+                Assert.True(Alive(Pids(log)[0]));
+
+                Kill(log);
+                WaitFor(() => Pids(log).Length == 2, "the restart");
+                Assert.True(Alive(Pids(log)[1]));
+            }
+            finally
+            {
+                Kill(log);
+            }
+        }
+
         [Fact]
         public void NewerVersionFromHttpRepositoryIsInstalledOnceAndRecorded()
         {
@@ -140,7 +181,8 @@ namespace EVDERIX.Tests
             File.WriteAllText(Path.Combine(repo, "2.0.0", "app.txt"), "v2");
             File.WriteAllText(Path.Combine(repo, "2.0.0", "sub"), "sub v2");
             var install = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "mkr", "prod_" + muc);
-            Script(Path.Combine(install, "prog.sh"), "sleep 0.2");
+            var pids = Path.Combine(dir, "pids.log");
+            Script(Path.Combine(install, "prog.sh"), "echo $$ >> " + pids + "; exec sleep 30");
             File.WriteAllText(Path.Combine(install, "app.txt"), "v1");
             using (var server = new MucServer(Modules.FreePort(), Path.Combine(dir, "muc")))
                 try
@@ -158,6 +200,9 @@ namespace EVDERIX.Tests
                     Assert.Equal("2.0.0", new IniFile(versao).IniReadValue("versao", "versao"));
 
                     // 3.0.0 has a folder where the install has a file: the copy fails half way and the backup is put back.
+                    // The running program is stopped for the update and started again after it.
+                    WaitFor(() => Pids(pids).Length > 0 && Alive(Pids(pids).Last()), "the program");
+                    var before = Pids(pids).Last();
                     Directory.CreateDirectory(Path.Combine(repo, "3.0.0", "sub"));
                     File.WriteAllText(Path.Combine(repo, "3.0.0", "app.txt"), "v3");
                     File.WriteAllText(Path.Combine(repo, "3.0.0", "sub", "conf.txt"), "conf v3");
@@ -169,9 +214,12 @@ namespace EVDERIX.Tests
                     Assert.Equal("v2", File.ReadAllText(Path.Combine(install, "app.txt")));
                     Assert.Equal("sub v2", File.ReadAllText(Path.Combine(install, "sub")));
                     Assert.Equal("2.0.0", new IniFile(versao).IniReadValue("versao", "versao"));
+                    Assert.False(Alive(before));
+                    WaitFor(() => Pids(pids).Last() != before && Alive(Pids(pids).Last()), "the restart after the update");
                 }
                 finally
                 {
+                    Kill(pids);
                     Directory.Delete(install, true);
                 }
         }

@@ -93,7 +93,7 @@ namespace Lorrara.MKR.Kernel.QuartzKeep
             Interlocked.Increment(ref updates);
         }
 
-        /// <summary>Ends an update; after the last one the paused jobs run again.</summary>
+        /// <summary>Ends an update; after the last one the paused jobs are resumed and run at once (their programs start again).</summary>
         public static void RemoveUpdate()
         {
             if (Interlocked.Decrement(ref updates) > 0)
@@ -101,7 +101,10 @@ namespace Lorrara.MKR.Kernel.QuartzKeep
             lock (paused)
             {
                 foreach (var key in paused)
+                {
                     Scheduler.ResumeJob(key).Wait();
+                    Scheduler.TriggerJob(key).Wait();
+                }
                 paused.Clear();
             }
         }
