@@ -2,7 +2,7 @@ using LicenceControl.Entity;
 using LicenceControl.Tools;
 using Lorrara.EVDERIX;
 using Lorrara.EVDERIX.Lib;
-using Mus;
+using Devices;
 using System;
 using System.Collections.Generic;
 using System.IO;
