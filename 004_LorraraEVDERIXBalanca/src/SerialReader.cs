@@ -246,7 +246,8 @@ namespace Lorrara.EVDERIX.Balanca
 
                 _serialPort.RtsEnable = _config.RstEnable;
                 _serialPort.DtrEnable = _config.DtrEnable;
-                _serialPort.DiscardNull = _config.DiscardNull;
+                if (_config.DiscardNull)
+                    _serialPort.DiscardNull = true;
 
                 switch (_config.Handshake)
                 {

@@ -220,7 +220,8 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Serial {
 
             _serialPort.RtsEnable = _config.RstEnable;
             _serialPort.DtrEnable = _config.DtrEnable;
-            _serialPort.DiscardNull = _config.DiscardNull;
+            if (_config.DiscardNull)
+                _serialPort.DiscardNull = true;
 
             // Handshake codes 0 to 3; other values keep the default.
             switch (_config.Handshake) {

@@ -308,9 +308,7 @@ namespace Lorrara.EVDERIX.Balanca.Toledo8540Remota
                     if (socket.Poll(timeout, SelectMode.SelectRead)) // or use -1 for infinite, if you prefer.
                     {
                         received += socket.Receive(buffer, offset + received, size - received, SocketFlags.None); // includes blocking...
-                        // Decodes the whole array, including unfilled zero bytes, not only the
-                        // bytes received.
-                        msg = Encoding.UTF8.GetString(buffer, 0, buffer.Length);
+                        msg = Encoding.UTF8.GetString(buffer, 0, received);
                         if (!String.IsNullOrEmpty(msg))
                             return msg;
 

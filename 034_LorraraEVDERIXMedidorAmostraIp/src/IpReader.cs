@@ -383,9 +383,8 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Ip
                     if (socket.Poll((int)timeout, SelectMode.SelectRead))
                     {
                         received += socket.Receive(buffer, offset + received, size - received, SocketFlags.None);                        
-                        // Decodes the whole buffer, including bytes not yet filled, and returns on
-                        // the first nonempty text.
-                        fullData = Encoding.UTF8.GetString(buffer, 0, buffer.Length);
+                        // Returns on the first nonempty text.
+                        fullData = Encoding.UTF8.GetString(buffer, 0, received);
                         if(!String.IsNullOrEmpty(fullData))
                             return fullData;
                     }
