@@ -6,6 +6,7 @@ using System.Security;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml;
 using System.Xml.Serialization;
 
 namespace Lorrara.EVDERIX.Balanca.Toledo8540Remota
@@ -54,8 +55,9 @@ namespace Lorrara.EVDERIX.Balanca.Toledo8540Remota
         {
             if (!File.Exists(file))
                 return new List<Ticket>();
-            using (var stream = File.OpenRead(file))
-                return (List<Ticket>)Serializer.Deserialize(stream);
+            // The raw buffer may hold control characters (STX, ETX), written as character references.
+            using (var reader = XmlReader.Create(File.OpenRead(file), new XmlReaderSettings { CheckCharacters = false, CloseInput = true }))
+                return (List<Ticket>)Serializer.Deserialize(reader);
         }
 
         public static void SerializeToXml(List<Ticket> tickets, string file)

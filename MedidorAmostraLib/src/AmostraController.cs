@@ -6,6 +6,7 @@ using System.Linq;
 using System.Security;
 using System.Security.Cryptography;
 using System.Text;
+using System.Xml;
 using System.Xml.Serialization;
 using Lorrara.EVDERIX.Lib;
 
@@ -79,10 +80,17 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Lib
         /// <summary>The samples stored in the file; an empty list when there is no file.</summary>
         public List<Amostra> DeserializeFromXml(string file)
         {
-            if (!File.Exists(file))
+            // Opened, not tested with File.Exists: under Mono only opening follows MONO_IOMAP for the callers' @"Data\".
+            // The raw buffer may hold control characters (STX, ETX), written as character references.
+            try
+            {
+                using (var reader = XmlReader.Create(File.OpenRead(file), new XmlReaderSettings { CheckCharacters = false, CloseInput = true }))
+                    return (List<Amostra>)Serializer.Deserialize(reader);
+            }
+            catch (FileNotFoundException)
+            {
                 return new List<Amostra>();
-            using (var stream = File.OpenRead(file))
-                return (List<Amostra>)Serializer.Deserialize(stream);
+            }
         }
 
         public void SerializeToXml(List<Amostra> amostras, string file)
