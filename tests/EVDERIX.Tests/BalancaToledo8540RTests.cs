@@ -31,7 +31,7 @@ namespace EVDERIX.Tests
                 Func<string, string[]> values = name => tickets.Xml.SelectNodes("//result[@name='ticket']/param[@name='" + name + "']").Cast<System.Xml.XmlNode>().Select(n => n.InnerText).ToArray();
                 Assert.Equal(new[] { "15320", "42870" }, values("peso"));
                 Assert.Equal(new[] { "1", "2" }, values("controle"));
-                Assert.Equal(new[] { "ENQ", "ACK 000001", "ENQ", "ACK 000002", "ENQ" }, scale.Received.Take(5));
+                Assert.Equal(new[] { "ENQ", "ACK 000001", "ENQ", "ACK 000002", "ENQ" }, scale.Received.ToArray().Take(5));
                 Assert.True(File.Exists(Path.Combine("Data", "EVDERIX_BalancaRemota_Tickets_tol1_" + DateTime.Now.ToString("ddMMyyyy") + ".xml")));
                 Assert.Equal(tickets.Text, Modules.Execute(Id, "GET_TICKETS", "device_id", "tol1").Text);
             }

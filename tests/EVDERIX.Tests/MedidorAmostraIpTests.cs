@@ -30,7 +30,7 @@ namespace EVDERIX.Tests
                 var resultado = Modules.Execute(Id, "GET_RESULTADO", "device_id", "ip1");
                 Assert.Equal(new[] { "14.20", "22.5" }, new[] { MedidorAmostra.Values(resultado, "umidade")[0], MedidorAmostra.Values(resultado, "temperatura")[0] });
                 var numero = int.Parse(MedidorAmostra.Values(resultado, "amostra")[0]);
-                Assert.Contains(numero, meter.Sent);
+                Assert.Contains(numero, meter.Sent.ToArray());
                 Assert.True(int.Parse(MedidorAmostra.Values(Modules.Execute(Id, "GET_ULTIMO", "device_id", "ip1"), "amostra")[0]) >= numero);
                 Assert.Contains(numero.ToString("D4"), MedidorAmostra.Values(Modules.Execute(Id, "GET_HISTORICO", "device_id", "ip1", "dias", "0"), "amostra"));
 

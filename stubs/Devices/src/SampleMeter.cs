@@ -44,11 +44,11 @@ namespace Devices
         /// <summary>args: TCP port or serial port name, interval in ms, produto, umidade, temperatura</summary>
         public static IDisposable Start(string[] args)
         {
-            var values = new object[] { int.Parse(args[1]), args[2], decimal.Parse(args[3], CultureInfo.InvariantCulture), decimal.Parse(args[4], CultureInfo.InvariantCulture) };
-            int port;
+            int port, interval = int.Parse(args[1]);
+            decimal umidade = decimal.Parse(args[3], CultureInfo.InvariantCulture), temperatura = decimal.Parse(args[4], CultureInfo.InvariantCulture);
             return int.TryParse(args[0], out port)
-                ? new SampleMeter(port, (int)values[0], (string)values[1], (decimal)values[2], (decimal)values[3])
-                : new SampleMeter(args[0], (int)values[0], (string)values[1], (decimal)values[2], (decimal)values[3]);
+                ? new SampleMeter(port, interval, args[2], umidade, temperatura)
+                : new SampleMeter(args[0], interval, args[2], umidade, temperatura);
         }
 
         protected override void Serve(TcpClient client)
