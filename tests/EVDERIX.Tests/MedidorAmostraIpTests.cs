@@ -39,6 +39,7 @@ namespace EVDERIX.Tests
                 Assert.Equal("OK", Modules.Execute(Id, "INICIAR_CAPTURA", "device_id", "ip1")["status"]);
                 Assert.Equal("1", Modules.Execute(Id, "GET_STATUS", "device_id", "ip1")["status"]);
                 Assert.Equal(2, meter.Connections);
+                Modules.Execute(Id, "PARAR_CAPTURA", "device_id", "ip1");
             }
         }
     }
