@@ -43,7 +43,7 @@ namespace Devices
                     Frames++;
                 }
                 catch (TimeoutException) { }
-                catch (Exception) { if (running) throw; }
+                catch (Exception) { return; } // the port is gone
                 Thread.Sleep(20);
             }
         }
