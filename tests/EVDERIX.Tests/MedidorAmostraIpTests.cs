@@ -38,6 +38,8 @@ namespace EVDERIX.Tests
                 Assert.Equal("0", Modules.Execute(Id, "GET_STATUS", "device_id", "ip1")["status"]);
                 Assert.Equal("OK", Modules.Execute(Id, "INICIAR_CAPTURA", "device_id", "ip1")["status"]);
                 Assert.Equal("1", Modules.Execute(Id, "GET_STATUS", "device_id", "ip1")["status"]);
+                for (int i = 0; i < 100 && meter.Connections < 2; i++)
+                    System.Threading.Thread.Sleep(20);
                 Assert.Equal(2, meter.Connections);
                 Modules.Execute(Id, "PARAR_CAPTURA", "device_id", "ip1");
             }
