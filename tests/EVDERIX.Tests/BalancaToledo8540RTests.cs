@@ -22,9 +22,9 @@ namespace EVDERIX.Tests
             using (var scale = new Toledo8540Remote(Modules.FreePort(), 15320, 42870))
             {
                 var port = scale.Port.ToString();
-                Assert.Equal("OK", Modules.Execute(Id, "SET_CONFIG", "device_id", "tol1", "ip", "127.0.0.1", "port", port, "idletime", "60")["status"]);
+                Assert.Equal("OK", Modules.Execute(Id, "SET_CONFIG", "device_id", "tol1", "ip", "127.0.0.1", "port", port, "idletime", "10")["status"]);
                 var config = Modules.Execute(Id, "GET_CONFIG", "device_id", "tol1");
-                Assert.Equal(new[] { "127.0.0.1", port, "60" }, new[] { config["ip"], config["port"], config["idletime"] });
+                Assert.Equal(new[] { "127.0.0.1", port, "10" }, new[] { config["ip"], config["port"], config["idletime"] });
                 Assert.Equal("BALANCA_REMOTA", Modules.Execute(Id, "GET_INFO", "device_id", "tol1")["deviceType"]);
 
                 var tickets = Modules.Execute(Id, "GET_TICKETS", "device_id", "tol1");

@@ -19,10 +19,10 @@ namespace EVDERIX.Tests
             using (var meter = new SampleMeter(Modules.FreePort(), 500, "MILHO", 14.2m, 22.5m))
             {
                 var portName = "127.0.0.1:" + meter.Port;
-                Assert.Equal("OK", Modules.Execute(Id, "SET_CONFIG", "device_id", "ip1", "portName", portName, "idleTime", "60", "captureTime", "5",
+                Assert.Equal("OK", Modules.Execute(Id, "SET_CONFIG", "device_id", "ip1", "portName", portName, "idleTime", "10", "captureTime", "5",
                     "waitBuffer", "200", "lastHistoryTime", "5", "amostras", MedidorAmostra.Amostras)["status"]);
                 var config = Modules.Execute(Id, "GET_CONFIG", "device_id", "ip1");
-                Assert.Equal(new[] { portName, "60", "5", "200" }, new[] { config["portName"], config["idleTime"], config["captureTime"], config["waitBuffer"] });
+                Assert.Equal(new[] { portName, "10", "5", "200" }, new[] { config["portName"], config["idleTime"], config["captureTime"], config["waitBuffer"] });
                 Assert.Equal(3, config.Xml.SelectNodes("//result[@name='amostras']/amostra").Count);
                 Assert.Equal("MEDIDOR_AMOSTRA", Modules.Execute(Id, "GET_INFO", "device_id", "ip1")["deviceType"]);
                 Assert.Equal("1", Modules.Execute(Id, "GET_STATUS", "device_id", "ip1")["status"]);

@@ -42,8 +42,7 @@ namespace Devices
                     port.Write(string.Format("ST1 {0:D5}kg\r", weight));
                     Frames++;
                 }
-                catch (TimeoutException) { }
-                catch (Exception) { return; } // the port is gone
+                catch (Exception) { } // nobody reading, or the link is gone: keep sending until disposed
                 Thread.Sleep(20);
             }
         }
