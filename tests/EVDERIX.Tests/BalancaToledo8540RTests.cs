@@ -34,6 +34,8 @@ namespace EVDERIX.Tests
                 Assert.Equal(new[] { "ENQ", "ACK 000001", "ENQ", "ACK 000002", "ENQ" }, scale.Received.ToArray().Take(5));
                 Assert.True(File.Exists(Path.Combine("Data", "EVDERIX_BalancaRemota_Tickets_tol1_" + DateTime.Now.ToString("ddMMyyyy") + ".xml")));
                 Assert.Equal(tickets.Text, Modules.Execute(Id, "GET_TICKETS", "device_id", "tol1").Text);
+                // SET_CONFIG closes the connection, which ends the ENQ polling.
+                Modules.Execute(Id, "SET_CONFIG", "device_id", "tol1", "ip", "127.0.0.1", "port", port, "idletime", "10");
             }
         }
     }
