@@ -160,7 +160,7 @@ namespace Lorrara.EVDERIX.Camera.Vlc
                 // Set the startup options
                 VlcContext.StartupOptions.LogOptions.LogInFile = true;
                 VlcContext.StartupOptions.LogOptions.ShowLoggerConsole =true;
-                VlcContext.StartupOptions.LogOptions.Verbosity = Vlc.DotNet.Core.VlcLogVerbosities.Debug;
+                VlcContext.StartupOptions.LogOptions.Verbosity = global::Vlc.DotNet.Core.VlcLogVerbosities.Debug;
 
                 VlcContext.Initialize();
             }

@@ -1,0 +1,53 @@
+// Stand-in for DirectShow's still-capture class Capture (a local webcam): camera N is the image file that the
+// environment variable DSHOW_CAMERA<N> names; Click() grabs it as a bottom-up frame, as a DirectShow grabber hands it.
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+namespace Lorrara.EVDERIX.Camera.DirectShow
+{
+    public class Capture : IDisposable
+    {
+        private readonly string source;
+
+        public int Width { get; private set; }
+        public int Height { get; private set; }
+        public int Stride { get; private set; }
+
+        public Capture(int device, int width, int height, short bpp, Control control)
+        {
+            source = Environment.GetEnvironmentVariable("DSHOW_CAMERA" + device);
+            if (string.IsNullOrEmpty(source) || !File.Exists(source))
+                throw new COMException("No video capture device " + device);
+            Width = width;
+            Height = height;
+            Stride = (width * bpp / 8 + 3) & ~3;
+        }
+
+        /// <summary>One frame at the capture size, bottom-up, in memory from CoTaskMemAlloc (the caller frees it).</summary>
+        public IntPtr Click()
+        {
+            using (var image = Image.FromFile(source))
+            using (var frame = new Bitmap(Width, Height, PixelFormat.Format24bppRgb))
+            {
+                using (var graphics = Graphics.FromImage(frame))
+                    graphics.DrawImage(image, 0, 0, Width, Height);
+                frame.RotateFlip(RotateFlipType.RotateNoneFlipY);
+                var bits = frame.LockBits(new Rectangle(0, 0, Width, Height), ImageLockMode.ReadOnly, frame.PixelFormat);
+                var bytes = new byte[Stride * Height];
+                Marshal.Copy(bits.Scan0, bytes, 0, bytes.Length);
+                frame.UnlockBits(bits);
+                var buffer = Marshal.AllocCoTaskMem(bytes.Length);
+                Marshal.Copy(bytes, 0, buffer, bytes.Length);
+                return buffer;
+            }
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}
