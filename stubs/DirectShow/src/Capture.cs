@@ -11,6 +11,10 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
 {
     public class Capture : IDisposable
     {
+        /// <summary>libgdiplus (Mono) reads a Format24bppRgb bitmap over caller memory as 4 bytes a pixel (BGRx), so
+        /// the frame is handed in the layout that the caller's Bitmap reads.</summary>
+        private static readonly PixelFormat layout = ReadsFourBytes() ? PixelFormat.Format32bppRgb : PixelFormat.Format24bppRgb;
+
         private readonly string source;
 
         public int Width { get; private set; }
@@ -24,14 +28,14 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
                 throw new COMException("No video capture device " + device);
             Width = width;
             Height = height;
-            Stride = (width * bpp / 8 + 3) & ~3;
+            Stride = (width * Image.GetPixelFormatSize(layout) / 8 + 3) & ~3;
         }
 
         /// <summary>One frame at the capture size, bottom-up, in memory from CoTaskMemAlloc (the caller frees it).</summary>
         public IntPtr Click()
         {
             using (var image = Image.FromFile(source))
-            using (var frame = new Bitmap(Width, Height, PixelFormat.Format24bppRgb))
+            using (var frame = new Bitmap(Width, Height, layout))
             {
                 using (var graphics = Graphics.FromImage(frame))
                     graphics.DrawImage(image, 0, 0, Width, Height);
@@ -43,6 +47,18 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
                 var buffer = Marshal.AllocCoTaskMem(bytes.Length);
                 Marshal.Copy(bytes, 0, buffer, bytes.Length);
                 return buffer;
+            }
+        }
+
+        private static bool ReadsFourBytes()
+        {
+            var probe = Marshal.AllocCoTaskMem(8);
+            Marshal.Copy(new byte[] { 0, 0, 0, 255, 255, 255, 0, 0 }, 0, probe, 8);
+            using (var bitmap = new Bitmap(2, 1, 8, PixelFormat.Format24bppRgb, probe))
+            {
+                bool four = bitmap.GetPixel(1, 0).R != 255;
+                Marshal.FreeCoTaskMem(probe);
+                return four;
             }
         }
 
