@@ -71,8 +71,8 @@ namespace EVDERIX.Tests
         {
             using (var service = Start())
             {
-                service.Http("GET", VidPath + "SET_CONFIG?device_id=d1&ip=10.9.9.9");
-                service.Http("GET", VidPath + "SET_CONFIG?device_id=d2&ip=10.8.8.8");
+                service.Http("GET", VidPath + "SET_CONFIG?device_id=d1&ip=127.0.0.1:9");
+                service.Http("GET", VidPath + "SET_CONFIG?device_id=d2&ip=127.0.0.1:8");
                 Assert.Contains("<result name=\"status\">OK</result>", service.Http("GET", VidPath + "SET_INATIVO?device_id=d1&config_id=c1").Item2);
                 var config = File.ReadAllText(Path.Combine(service.Dir, "config.xml"));
                 Assert.DoesNotContain("deviceId=\"d1\"", config);
