@@ -246,6 +246,7 @@ namespace Lorrara.EVDERIX.Clp.Capital
             if (data.Length == 0) return;
 
             DisposeThread();
+            BusDisconnect();
 
             Config.Ip = XMLTools.extractStringParam(data, "ip");
             Config.Porta = (UInt16)XMLTools.extractIntParam(data, "porta");
