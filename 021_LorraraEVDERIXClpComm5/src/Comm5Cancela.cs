@@ -42,8 +42,7 @@ namespace Lorrara.EVDERIX.Clp.Comm5
                 }
                 else if (posicaoSensorFechada > -1)
                 {
-                    // The closed position is read from the outputs, not the inputs.
-                    if (!ModbusIp.LeituraSaida(posicaoSensorFechada))
+                    if (!ModbusIp.LeituraEntrada(posicaoSensorFechada))
                     {
                         return StatusCancela.ABERTO;
                     }

@@ -88,20 +88,19 @@ namespace Lorrara.EVDERIX.Clp.Comm5
         public override byte[] getConfig()
         {
             var parms = new Dictionary<string, string>();
-            // Sensor positions are read by the devices but are never written back by setConfig.
             parms["device_id"] = DeviceName;
             parms["ip"] = Config.Ip;
             parms["porta"] = Convert.ToString(Config.Porta);
-            parms["SaidaCancela1"] = Config.SaidaCancela1;
-            parms["SaidaCancela2"] = Config.SaidaCancela2;
-            parms["SensorAbertaCancela1"] = Config.SensorAbertaCancela1;
-            parms["SensorAbertaCancela2"] = Config.SensorAbertaCancela2;
-            parms["SensorFechadaCancela1"] = Config.SensorFechadaCancela1;
-            parms["SensorFechadaCancela2"] = Config.SensorFechadaCancela2;
-            parms["SensorEsmagCancela1"] = Config.SensorEsmagCancela1;
-            parms["SensorEsmagCancela2"] = Config.SensorEsmagCancela2;
-            parms["Sensor1"] = Config.Sensor1;
-            parms["Sensor2"] = Config.Sensor2;
+            parms["saidaCancela1"] = Config.SaidaCancela1;
+            parms["saidaCancela2"] = Config.SaidaCancela2;
+            parms["sensorAbertaCancela1"] = Config.SensorAbertaCancela1;
+            parms["sensorAbertaCancela2"] = Config.SensorAbertaCancela2;
+            parms["sensorFechadaCancela1"] = Config.SensorFechadaCancela1;
+            parms["sensorFechadaCancela2"] = Config.SensorFechadaCancela2;
+            parms["sensorEsmagCancela1"] = Config.SensorEsmagCancela1;
+            parms["sensorEsmagCancela2"] = Config.SensorEsmagCancela2;
+            parms["sensor1"] = Config.Sensor1;
+            parms["sensor2"] = Config.Sensor2;
             parms["VerdeSemaforo1"] = Config.VerdeSemaforo1;
             parms["VerdeSemaforo2"] = Config.VerdeSemaforo2;
             parms["VermSemaforo1"] = Config.VermSemaforo1;
@@ -126,8 +125,8 @@ namespace Lorrara.EVDERIX.Clp.Comm5
             Config.SensorAbertaCancela2 = XMLTools.extractStringParam(data, "sensorAbertaCancela2");
             Config.SensorFechadaCancela1 = XMLTools.extractStringParam(data, "sensorFechadaCancela1");
             Config.SensorFechadaCancela2 = XMLTools.extractStringParam(data, "sensorFechadaCancela2");
-            // The SensorEsmag fields are not read here, so crush-sensor positions keep their
-            // previous value.
+            Config.SensorEsmagCancela1 = XMLTools.extractStringParam(data, "sensorEsmagCancela1");
+            Config.SensorEsmagCancela2 = XMLTools.extractStringParam(data, "sensorEsmagCancela2");
             Config.Sensor1 = XMLTools.extractStringParam(data, "sensor1");
             Config.Sensor2 = XMLTools.extractStringParam(data, "sensor2");
             Config.VerdeSemaforo1 = XMLTools.extractStringParam(data, "VerdeSemaforo1");
