@@ -353,7 +353,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 		/// <summary>
 		/// last read date
 		/// </summary>
-		private DateTime _lastDate = DateTime.MinValue;
+		private DateTime _lastDate = DateTime.MinValue, _lastDateEntrada = DateTime.MinValue;
 
 		#region thread close
 
@@ -473,7 +473,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 				// is, for at most TOTAL_MILISEGUNDOS_STATUS (1000 ms) after the last write of
 				// _lastDate.
 				var status = _lastRead;
-				if (IsValidStatus())
+				if (IsValidStatus(_lastRead, _lastDate))
 				{
 					return GeResultStatus(posicao, status);
 				}
@@ -527,9 +527,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 			{
 
 				var status = _lastReadEntrada;
-				// IsValidStatus checks _lastRead, not _lastReadEntrada, so a fresh output read can
-				// let a null or stale input reply through here.
-				if (IsValidStatus())
+				if (IsValidStatus(_lastReadEntrada, _lastDateEntrada))
 				{
 					return GeResultStatus(posicao, status);
 				}
@@ -552,7 +550,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 					}
 
 					_lastReadEntrada = status;
-					_lastDate = DateTime.Now;
+					_lastDateEntrada = DateTime.Now;
 					tentativa++;
 
 					if (DateTime.Now.Subtract(inicio).TotalMilliseconds > TOTAL_MILISEGUNDOS_TIMEOUT)
@@ -577,20 +575,19 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 		/// Verifica se a última leitura é válida
 		/// </summary>
 		/// <returns></returns>
-		private bool IsValidStatus()
+		private bool IsValidStatus(string lastRead, DateTime lastDate)
 		{
-			// Only _lastRead is tested, even when the caller is reading the input cache.
-			if (string.IsNullOrEmpty(_lastRead))
+			if (string.IsNullOrEmpty(lastRead))
 			{
 				return false;
 			}
 
-			if (_lastDate == DateTime.MinValue)
+			if (lastDate == DateTime.MinValue)
 			{
 				return false;
 			}
 
-			return DateTime.Now.Subtract(_lastDate).TotalMilliseconds <= TOTAL_MILISEGUNDOS_STATUS;
+			return DateTime.Now.Subtract(lastDate).TotalMilliseconds <= TOTAL_MILISEGUNDOS_STATUS;
 		}
 
 		public void WriteLine(string valor)
@@ -611,8 +608,8 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 		}
 
 		/// <summary>
-		/// An empty payload leaves the settings unchanged. New ip and port take effect only on the
-		/// next connect, since the current client stays open until it drops or is closed.
+		/// An empty payload leaves the settings unchanged. The open client is closed, so the next
+		/// command connects to the new ip and port.
 		/// </summary>
 		public override void setConfig(byte[] data)
 		{
@@ -622,6 +619,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 			}
 
 			DisposeThread();
+			BusDisconnect();
 
 			Config.Ip = XMLTools.extractStringParam(data, "ip");
 			// The port is cast to ushort, so values outside 0..65535 wrap silently.
