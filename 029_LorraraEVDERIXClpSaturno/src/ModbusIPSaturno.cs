@@ -235,7 +235,7 @@ namespace Lorrara.EVDERIX.Clp.Saturno
 
             if (retorno.Contains("SP:") && retorno.Contains("LSP:") && retorno.Contains("HSP:"))
             {
-                var solicitacaoPosicao = retorno.Substring(retorno.IndexOf("SP:"));
+                var solicitacaoPosicao = retorno.Substring(System.Text.RegularExpressions.Regex.Match(retorno, "(?<![LH])SP:").Index);
                 // The second Substring argument is a length, taken as the ETX index relative to
                 // the tag, so the slice runs from the tag to just before ETX.
                 var spAtual = Convert.ToInt32(solicitacaoPosicao.Substring(solicitacaoPosicao.IndexOf("SP:"), solicitacaoPosicao.IndexOf("\x03")).Replace("SP:", string.Empty));
