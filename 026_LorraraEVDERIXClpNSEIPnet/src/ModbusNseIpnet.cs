@@ -197,6 +197,7 @@ namespace Lorrara.EVDERIX.Clp.NSEIPnet
             var data = Encoding.ASCII.GetBytes(cmd);
 
             _s.Write(data, 0, data.Length);
+            LeituraSaidas(false);
         }
     }
 

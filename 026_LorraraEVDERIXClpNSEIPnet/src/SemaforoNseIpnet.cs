@@ -94,10 +94,7 @@ namespace Lorrara.EVDERIX.Clp.NSEIPnet
                     Thread.Sleep(100);
                 }
 
-                // SetaSaida writes a command and does not read anything, so the relay's reply is
-                // still waiting on the stream. Passing false reads that reply instead of sending a
-                // fresh query.
-                var retorno = GetStatusEnum(false);
+                var retorno = GetStatusEnum();
                 // Throws if the outputs did not end up as open.
                 if(retorno != StatusSemaforo.ABERTO)
                     throw new System.Exception(string.Format("Dispositivo não alterou as saídas corretamente. Status retornado: {0}", retorno));
@@ -139,8 +136,7 @@ namespace Lorrara.EVDERIX.Clp.NSEIPnet
                     Thread.Sleep(100);
                 }
 
-                // Reads the reply to the last write, as in abrirSemaforo.
-                var retorno = GetStatusEnum(false);
+                var retorno = GetStatusEnum();
                 if (retorno != StatusSemaforo.FECHADO)
                     throw new System.Exception(string.Format("Dispositivo não alterou as saídas corretamente. Status retornado: {0}", retorno));
 
