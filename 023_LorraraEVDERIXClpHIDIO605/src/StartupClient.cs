@@ -4,7 +4,7 @@ namespace Lorrara.EVDERIX.Clp.HI.DIO605
 {
 	public class StartupClient : Lib.IHRFStartup
 	{
-		public void init(Lib.IHRFDeviceController instanceController)
+		public void init(IHRFDeviceController instanceController)
 		{
 			// Creates the default controller instance at startup.
 			new EVDERIXDeviceFactory<ModbusIp>().getDevice(instanceController, ModbusIp.ModbusInstanceName, false);

@@ -1,5 +1,3 @@
-using Lorrara.EVDERIX.Lib.Base.Atributos;
-
 namespace Lorrara.EVDERIX.Clp.HI.DIO605.Dispositivos
 {
 	[EVDERIXDeviceType(DeviceType = "SENSOR")]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Lorrara.EVDERIX.Lib.Base.Atributos;
 using Lorrara.EVDERIX.Modbus;
 
 namespace Lorrara.EVDERIX.Clp.HI.DIO605.Dispositivos

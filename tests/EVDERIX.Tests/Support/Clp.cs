@@ -1,7 +1,40 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 namespace EVDERIX.Tests.Support
 {
+    /// <summary>The pymodbus stand-in (stubs/modbus/server.py) on a free port, with the writes it printed.</summary>
+    public class ModbusServer : IDisposable
+    {
+        private readonly Process process;
+        public readonly int Port = Modules.FreePort();
+        public readonly List<string> Writes = new List<string>();
+
+        /// <summary>values: "co:ADDR=V,V..." or "hr:ADDR=V,V...".</summary>
+        public ModbusServer(params string[] values)
+        {
+            var info = new ProcessStartInfo("/usr/bin/python3", Path.Combine(Modules.Root, "stubs", "modbus", "server.py") + " " + Port + " " + string.Join(" ", values))
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            process = Process.Start(info);
+            Assert.Equal("ready", process.StandardOutput.ReadLine());
+            new System.Threading.Thread(() =>
+            {
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null)
+                    lock (Writes) Writes.Add(line);
+            }) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+    }
+
     /// <summary>EXECUTE on the sub-devices of a CLP module's worker instance (config_id).</summary>
     public static class Clp
     {
