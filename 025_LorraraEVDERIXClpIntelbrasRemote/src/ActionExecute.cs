@@ -22,7 +22,7 @@ namespace Lorrara.EVDERIX.Clp.IntelbrasRemote
             string device_id = XMLTools.extractStringParam(data, "device_id");
             string action = XMLTools.extractStringParam(data, "action");
             
-            Dictionary<string, string> result = 
+            IDictionary<string, string> result = 
                 componenteModbusIP.execute (device_id, action, new Dictionary<string, string>());
             return XMLTools.createSuccessResponse(result);
         }

@@ -8,6 +8,14 @@ namespace Lorrara.EVDERIX.Clp.IntelbrasRemote
     public abstract class IntelbrasRemoteRFID : IntelbrasRemote
     {
         /// <summary>
+        /// A reader has no status of its own, as with Reset.
+        /// </summary>
+        public override string GetStatus()
+        {
+            return null;
+        }
+
+        /// <summary>
         /// Blocks until a tag event arrives or the timeout passes. With no RFID id configured it
         /// returns an empty dictionary with no "result" entry.
         /// </summary>
