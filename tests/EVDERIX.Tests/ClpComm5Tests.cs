@@ -1,5 +1,5 @@
 using System.Linq;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Xml;
 using Devices;
 using EVDERIX.Tests.Support;
@@ -33,7 +33,7 @@ namespace EVDERIX.Tests
                 Assert.Equal("CLP", Modules.Execute(Id, "GET_INFO")["deviceType"]);
 
                 Clp.Steps(Id, "c5a", "Cancela1 statusCancela FECHADO", "Cancela1 abrirCancela OK", "Cancela1 statusCancela ABERTO");
-                Task.Delay(1500).ContinueWith(t => board.SetInput(13, true));
+                new Thread(() => { Thread.Sleep(1500); board.SetInput(13, true); }).Start();
                 Clp.Steps(Id, "c5a", "Cancela1 fecharCancela OK", "Cancela1 abrirCancela OK", "Reset1 reset OK",
                     "Semaforo1 abrirSemaforo OK", "Semaforo1 statusSemaforo ABERTO", "Semaforo1 fecharSemaforo OK", "Sensor1 statusSensor PRESENTE");
                 Assert.False(board.Input(16));

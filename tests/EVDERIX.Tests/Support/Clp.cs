@@ -31,7 +31,7 @@ namespace EVDERIX.Tests.Support
         public void Dispose()
         {
             process.Kill();
-            process.WaitForExit();
+            process.WaitForExit(5000);
         }
     }
 
