@@ -12,6 +12,8 @@ namespace Lorrara.EVDERIX.Camera.GenericIP
             HttpWorker instance = new EVDERIXDeviceFactory<HttpWorker>().getDevice(instanceController, data);
 
             IDictionary<string, string> dictionary = new Dictionary<string, string>();
+            string tamanhoOriginal = data.extractStringParam("tamanhoOriginal");
+            if (tamanhoOriginal != null) dictionary["tamanhoOriginal"] = tamanhoOriginal;
                         
             instance.CapturaImagem(dictionary);
 

@@ -17,6 +17,8 @@ namespace Lorrara.EVDERIX.Camera.Vlc
             HttpWorker worker = factory.getDevice(instanceController,data, false);
 
             IDictionary<string, string> retorno  = new Dictionary<string, string>() ;
+            string tamanhoOriginal = data.extractStringParam("tamanhoOriginal");
+            if (tamanhoOriginal != null) retorno["tamanhoOriginal"] = tamanhoOriginal;
 
             worker.CapturaImagem(retorno);
             

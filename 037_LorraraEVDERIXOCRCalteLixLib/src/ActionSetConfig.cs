@@ -11,7 +11,7 @@ namespace Lorrara.EVDERIX.OCR.CalteLixLib
         {
             // Creates the device on first use, so setting config is how a device comes to exist
             // here.
-            SmartWorker obj = new EVDERIXDeviceFactory<SmartWorker>().getDevice(instanceController, data, createIfNotExists:true);
+            SmartWorker obj = new EVDERIXDeviceFactory<SmartWorker>().getDevice(instanceController, data, ignorarErrosComunicacao:true);
             obj.setConfig(data);
             // Persisted under this module's fixed id and the device name, even though setConfig
             // itself ignores the payload.

@@ -22,14 +22,14 @@ namespace CalteLixConsole
             {
                 EngineError resultadoError = lpr.Initialize();
 
-                if (resultadoError == EngineError.NENHUM_ERRO)
+                if (resultadoError == EngineError.SLPR_OK)
                 {
                     Image imagem = new Image();
                     License license = new License();
 
                     resultadoError = imagem.LoadImage(path);
 
-                    if (resultadoError != EngineError.NENHUM_ERRO)
+                    if (resultadoError != EngineError.SLPR_OK)
                     {
                         WriteError(string.Format("Problema na leitura da imagem fornecida. Erro: {0}", resultadoError));
                         return;
@@ -39,7 +39,7 @@ namespace CalteLixConsole
                     // successful LoadImage call.
                     resultadoError = lpr.ReadLicense(imagem.Height, imagem.Width, imagem.LineWidth, imagem.Buffer, ref license);
 
-                    if (resultadoError != EngineError.NENHUM_ERRO)
+                    if (resultadoError != EngineError.SLPR_OK)
                     {
                         WriteError(string.Format("Problema na identificação da placa a partir da imagem fornecida. Erro: {0}", resultadoError));
                         return;

@@ -37,6 +37,12 @@ namespace EVDERIX.Tests
                 Assert.True(Convert.FromBase64String(reply).Length <= 32000, "len " + Convert.FromBase64String(reply).Length);
                 Assert.Equal(new[] { "Basic op" }, basic.Served);
 
+                // Uncut and unresized: compacted (quality lowered), unless the request asks tamanhoOriginal (as 037 does)
+                Modules.Execute(Id, "SET_CONFIG", "device_id", "ip1", "ip", url, "usuario", "op", "senha", "segredo");
+                var compacted = Convert.FromBase64String(Modules.Execute(Id, "CAPTURAR_IMAGEM", "device_id", "ip1")["image"]).Length;
+                var full = Convert.FromBase64String(Modules.Execute(Id, "CAPTURAR_IMAGEM", "device_id", "ip1", "tamanhoOriginal", "true")["image"]).Length;
+                Assert.True(full > 4 * compacted, compacted + " " + full);
+
                 Modules.Execute(Id, "SET_CONFIG", "device_id", "ip1", "ip", "http://127.0.0.1:" + digest.Port + "/cgi-bin/snap.jpg", "usuario", "Digest:op", "senha", "segredo", "altura", "240", "largura", "320");
                 reply = Modules.Execute(Id, "CAPTURAR_IMAGEM", "device_id", "ip1")["image"];
                 image = CameraImages.Decode(reply);
