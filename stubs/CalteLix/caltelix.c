@@ -111,7 +111,7 @@ int CalteLixLoadImage(const char *file, Image *image)
 {
   unsigned int v;
   PIX *pix, *grey;
-  setMsgSeverity(7);
+  setMsgSeverity(7); /* no leptonica messages: an unreadable file is told by the code only */
   if (!(pix = pixRead(file))) return SLPR_BAD_IMAGE;
   grey = pixConvertTo8(pix, 0);
   pixDestroy(&pix);
