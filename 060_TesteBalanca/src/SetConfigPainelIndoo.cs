@@ -240,6 +240,7 @@ namespace TesteBalanca
         private System.ComponentModel.IContainer components;
         private Button btSetConfig;
         private Button btGetConfig;
+        private Button btXml;
         private Label label8;
         private Label label7;
         private Label label34;
@@ -274,6 +275,7 @@ namespace TesteBalanca
             this.txtBaudrate = new TextBox();
             this.txtDatabits = new TextBox();
             this.btGetConfig = new Button();
+            this.btXml = new Button();
             this.label6 = new Label();
             this.txtIdleTime = new TextBox();
             this.label9 = new Label();
@@ -376,6 +378,16 @@ namespace TesteBalanca
             this.btGetConfig.Text = "GetConfig";
             this.btGetConfig.UseVisualStyleBackColor = true;
             this.btGetConfig.Click += new EventHandler(this.btGetConfig_Click);
+            // 
+            // btXml
+            // 
+            this.btXml.Location = new Point(207, 292);
+            this.btXml.Name = "btXml";
+            this.btXml.Size = new Size(60, 35);
+            this.btXml.TabIndex = 22;
+            this.btXml.Text = "XML";
+            this.btXml.UseVisualStyleBackColor = true;
+            this.btXml.Click += new EventHandler(this.btXml_Click);
             // 
             // label6
             // 
@@ -519,6 +531,7 @@ namespace TesteBalanca
             this.Controls.Add(this.cbStopbits);
             this.Controls.Add(this.txtDeviceID);
             this.Controls.Add(this.btGetConfig);
+            this.Controls.Add(this.btXml);
             this.Controls.Add(this.label7);
             this.Controls.Add(this.btSetConfig);
             this.Controls.Add(this.label10);

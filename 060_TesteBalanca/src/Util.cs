@@ -11,7 +11,7 @@ namespace TesteBalanca
         /// These statics are shared process-wide state. Any form that reads or writes them sees the
         /// last value set.
         /// </summary>
-        public static SetConfig instanciaSetConfig;
+        public static SetConfigPainelIndoo instanciaSetConfig;
         public static string xmlCommand;
 
         /// <summary>
