@@ -30,11 +30,19 @@ namespace EVDERIX.Tests
 
         public TesteBalancaTests(Running running) { service = running.Service; }
 
+        /// <summary>Stores a device's config in the service, through its REST endpoint.</summary>
         private void Config(string device, string port, string baud, string stopbits, string parity, string handshake, string dtr, string rts)
         {
-            Assert.True(service.Execute(Id, "SET_CONFIG", new Dictionary<string, string> { { "device_id", device }, { "portName", port },
-                { "baudrate", baud }, { "databits", "8" }, { "stopbits", stopbits }, { "parity", parity }, { "handshake", handshake },
-                { "dtrEnable", dtr }, { "rtsEnable", rts }, { "idleTime", "30" } }).Success);
+            Assert.Contains("<result name=\"status\">OK</result>", Rest("SET_CONFIG", "device_id=" + device + "&portName=" + Uri.EscapeDataString(port) +
+                "&baudrate=" + baud + "&databits=8&stopbits=" + stopbits + "&parity=" + parity + "&handshake=" + handshake +
+                "&dtrEnable=" + dtr + "&rtsEnable=" + rts + "&idleTime=30"));
+        }
+
+        private string Rest(string action, string query)
+        {
+            var reply = service.Http("GET", "/" + Uri.EscapeDataString(Id) + "/" + action + "?" + query);
+            Assert.Equal(200, reply.Item1);
+            return reply.Item2;
         }
 
         /// <summary>Runs the form's code and returns the texts of the message boxes it showed (each one closed).</summary>
@@ -128,9 +136,10 @@ namespace EVDERIX.Tests
                     Assert.Equal(1, shown.Count);
                     Assert.Contains("<success><content><result name=\"status\">OK</result></content></success>", shown[0]);
 
-                    var held = service.Execute(Id, "GET_CONFIG", new Dictionary<string, string> { { "device_id", "2" } });
-                    Assert.Equal(new[] { pair.DriverPort, "19200", "7", "2", "1", "1", "True", "False", "45" },
-                        new[] { "portName", "baudrate", "databits", "stopbits", "parity", "handshake", "dtrEnable", "rtsEnable", "idleTime" }.Select(k => held[k]));
+                    var held = Rest("GET_CONFIG", "device_id=2");
+                    foreach (var kv in new[] { "portName", pair.DriverPort, "baudrate", "19200", "databits", "7", "stopbits", "2", "parity", "1",
+                        "handshake", "1", "dtrEnable", "True", "rtsEnable", "False", "idleTime", "45" }.Select((v, i) => new { v, i }).GroupBy(x => x.i / 2))
+                        Assert.Contains("<result name=\"" + kv.First().v + "\">" + kv.Last().v + "</result>", held);
                 });
         }
 
