@@ -19,7 +19,9 @@ namespace AmqpBroker
                 var capabilities = new Symbol[] { "queue" };
                 var sender = new SenderLink(session, "request", new Target { Address = "jms.queue.device." + name + "_REQUEST", Capabilities = capabilities }, null);
                 var receiver = new ReceiverLink(session, "response", new Source { Address = "jms.queue.device." + name + "_RESPONSE", Capabilities = capabilities }, null);
-                sender.Send(new Message { ApplicationProperties = new ApplicationProperties { Map = { ["content"] = content } } });
+                var sent = new System.Threading.ManualResetEvent(false);
+                sender.Send(new Message { ApplicationProperties = new ApplicationProperties { Map = { ["content"] = content } } }, (link, message, outcome, state) => sent.Set(), null);
+                sent.WaitOne(timeout);
                 var reply = receiver.Receive(timeout);
                 if (reply == null)
                     return null;
