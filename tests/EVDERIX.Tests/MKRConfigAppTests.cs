@@ -140,6 +140,8 @@ namespace EVDERIX.Tests
                 var saved = File.ReadAllText(Path.Combine(dir, "muc.xml"));
                 using (var form = new ConfiguracaoMUC())
                 {
+                    // As in TesteBalancaTests: no WinForms context for Mono's HTTP client to wait on.
+                    System.Threading.SynchronizationContext.SetSynchronizationContext(null);
                     form.Show();
                     Assert.Equal(server.Url, Find<TextBox>(form, "edServidor").Text);
                     var ambiente = Find<ComboBox>(form, "cbAmbiente");

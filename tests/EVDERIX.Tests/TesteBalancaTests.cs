@@ -78,6 +78,9 @@ namespace EVDERIX.Tests
                 {
                     using (var form = new SetConfigPainelIndoo(Id) { endereco = endereco })
                     {
+                        // Mono's HTTP client may post its completion to the WinForms context the form installed,
+                        // which this thread, blocked in the form's WCF call, never runs: the call then times out.
+                        SynchronizationContext.SetSynchronizationContext(null);
                         form.txtDeviceID.Text = device;
                         body(form);
                     }

@@ -11,7 +11,7 @@ using CommonsUpdate.WSMucService;
 
 namespace Muc
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
     public class MucServer : IMucService, IDisposable
     {
         private readonly string folder;
