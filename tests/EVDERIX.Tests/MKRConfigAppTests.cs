@@ -3,7 +3,6 @@ using EVDERIX.Tests.Support;
 using Lorrara.MKR.ConfigApp;
 using Lorrara.MKR.Kernel.Model;
 using Lorrara.MKR.Kernel.Utils;
-using Muc;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -133,7 +132,7 @@ namespace EVDERIX.Tests
             var repo = Path.Combine(dir, "muc");
             foreach (var env in new[] { "7/MKR/loja/1.0.0", "7/MKR/matriz/2.1.0", "7/Outro/fora/1.0.0", "8/MKR/outrogrupo/1.0.0" })
                 Directory.CreateDirectory(Path.Combine(repo, env));
-            using (var server = new MucServer(Modules.FreePort(), repo))
+            using (var server = new MucProcess(repo))
             {
                 ServiceHelper.currentDirectory = dir;
                 ServiceHelper.SaveConfigAmbienteMUC(new ConfigAmbienteMUC { URL = server.Url, Grupo = 7, Ambiente = "" });
@@ -163,5 +162,28 @@ namespace EVDERIX.Tests
                 Assert.Equal(new object[] { server.Url, 7m, "matriz" }, new object[] { config.URL, config.Grupo, config.Ambiente });
             }
         }
-    }
+
+        /// <summary>The MUC stand-in as its own process (`mono out/stubs/Muc.exe folder port`), as the program meets it.</summary>
+        private sealed class MucProcess : IDisposable
+        {
+            public readonly string Url;
+            private readonly System.Diagnostics.Process process;
+
+            public MucProcess(string repo)
+            {
+                var port = Modules.FreePort();
+                Url = "http://127.0.0.1:" + port + "/muc";
+                process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+                    "\"" + Path.Combine(Modules.Root, "out", "stubs", "Muc.exe") + "\" \"" + repo + "\" " + port)
+                { UseShellExecute = false, RedirectStandardOutput = true });
+                string line;
+                while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("MUC stand-in")) { }
+            }
+
+            public void Dispose()
+            {
+                try { process.Kill(); process.WaitForExit(2000); } catch { }
+            }
+        }
+}
 }
