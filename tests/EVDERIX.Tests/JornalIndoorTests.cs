@@ -31,7 +31,7 @@ namespace EVDERIX.Tests
 
                 Assert.Equal("1", Modules.Execute(Id, "GET_STATUS", "device_id", "j1")["status"]);
                 Assert.Equal("OK", Modules.Execute(Id, "SET_MENSAGEM", "device_id", "j1", "mensagem", "Doca 3: caminhao ABC1234")["result"]);
-                Panels.Until(() => panel.Text != null);
+                Modules.Until(() => panel.Text != null);
                 Assert.Equal(new[] { "Doca 3: caminhao ABC1234" }, panel.Messages);
                 Assert.Equal("0", Modules.Execute(Id, "GET_STATUS", "device_id", "j1")["status"]);
 

@@ -4,7 +4,6 @@ using LicenceControl.Tools;
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -53,8 +52,7 @@ namespace EVDERIX.Tests
             lock (Modules.Mus.Calls) Modules.Mus.Calls.Clear();
             Assert.Equal("OK", Modules.Execute(id, "SET_CONFIG", "device_id", "lic1", "config_id", "c9", "ip", "127.0.0.1:1")["status"]);
             Assert.Equal("OK", Modules.Execute(id, "SET_INATIVO", "device_id", "lic1", "config_id", "c9")["status"]);
-            for (int i = 0; i < 100 && Modules.Mus.Calls.Count < 2; i++)
-                Thread.Sleep(100);
+            Modules.Until(() => Modules.Mus.Calls.Count >= 2, 10000);
             lock (Modules.Mus.Calls)
             {
                 Assert.Contains(Modules.Mus.Calls, c => c.StartsWith("consultarLicenca?") && c.Contains("TipoValidacaoUsuario=VOLUME_CADASTRO"));

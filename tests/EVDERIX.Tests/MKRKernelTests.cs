@@ -54,8 +54,7 @@ namespace EVDERIX.Tests
 
         private static void WaitFor(Func<bool> condition, string what)
         {
-            for (int i = 0; i < 300 && !condition(); i++)
-                Thread.Sleep(100);
+            Modules.Until(condition, 30000);
             Assert.True(condition(), "timed out waiting for " + what);
         }
 

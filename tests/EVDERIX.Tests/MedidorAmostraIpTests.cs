@@ -38,8 +38,7 @@ namespace EVDERIX.Tests
                 Assert.Equal("0", Modules.Execute(Id, "GET_STATUS", "device_id", "ip1")["status"]);
                 Assert.Equal("OK", Modules.Execute(Id, "INICIAR_CAPTURA", "device_id", "ip1")["status"]);
                 Assert.Equal("1", Modules.Execute(Id, "GET_STATUS", "device_id", "ip1")["status"]);
-                for (int i = 0; i < 100 && meter.Connections < 2; i++)
-                    System.Threading.Thread.Sleep(20);
+                Modules.Until(() => meter.Connections >= 2, 2000);
                 Assert.Equal(2, meter.Connections);
                 Modules.Execute(Id, "PARAR_CAPTURA", "device_id", "ip1");
             }

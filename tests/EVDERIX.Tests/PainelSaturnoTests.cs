@@ -37,11 +37,11 @@ namespace EVDERIX.Tests
 
                 Assert.Equal("OK", Modules.Execute(Id, "SET_MENSAGEM", "device_id", "s1", "mensagem", "Doca 1", "tamMensagem1", "F20", "corMensagem1", "VERDE",
                     "mensagem2", "Aguarde à direita", "tamMensagem2", "7x13", "corMensagem2", "VERMELHO", "statusSemaforo", "Aberto", "tamSemaforo", "SETA 48px VERDE")["result"]);
-                Panels.Until(() => panel.Refreshes == 1);
+                Modules.Until(() => panel.Refreshes == 1);
                 Assert.Equal(new[] { "Doca 1 y=25 font=18 color=00FF00", "Aguarde à direita y=44 font=09 color=FF0000", "arrow y=48 code=02" }, panel.Screen);
 
                 Assert.Equal("OK", Modules.Execute(Id, "SET_STATUS_SEMAFORO", "device_id", "s1", "mensagem", "Fechado")["result"]);
-                Panels.Until(() => panel.Refreshes == 2);
+                Modules.Until(() => panel.Refreshes == 2);
                 Assert.Equal(new[] { "arrow y=3 code=04" }, panel.Screen);
             }
         }

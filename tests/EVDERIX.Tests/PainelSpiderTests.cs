@@ -26,7 +26,7 @@ namespace EVDERIX.Tests
                 Assert.Equal(new[] { Id, "JORNAL_INDOOR" }, new[] { info["id"], info["deviceType"] });
 
                 Assert.Equal("OK", Modules.Execute(Id, "SET_MENSAGEM", "device_id", "sp1", "mensagem", "Olá, Doca Ç-3")["result"]);
-                Panels.Until(() => panel.Frames == 1);
+                Modules.Until(() => panel.Frames == 1);
                 Assert.Equal(new[] { "Olá, Doca Ç-3", "00C9C8C19E04" }, new[] { panel.Text, panel.Options });
                 Assert.Equal(0, panel.Rejected);
             }

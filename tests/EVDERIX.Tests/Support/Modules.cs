@@ -60,6 +60,13 @@ namespace EVDERIX.Tests.Support
             return port;
         }
 
+        /// <summary>Waits up to the given time for a stand-in or program to reach a state; the caller then asserts on it.</summary>
+        public static void Until(Func<bool> condition, int milliseconds = 3000)
+        {
+            for (var end = DateTime.Now.AddMilliseconds(milliseconds); !condition() && DateTime.Now < end;)
+                System.Threading.Thread.Sleep(20);
+        }
+
         /// <summary>Scans the named module assemblies (file names in out/EVDERIX/Lib), as the service's start does.</summary>
         public static void Load(params string[] assemblies)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 
 namespace EVDERIX.Tests.Support
 {
@@ -22,8 +21,7 @@ namespace EVDERIX.Tests.Support
             DevicePort = Path.Combine(dir, "device");
             socat = Process.Start(new ProcessStartInfo("socat", string.Format("pty,raw,echo=0,link={0} pty,raw,echo=0,link={1}", DriverPort, DevicePort))
             { UseShellExecute = false });
-            for (int i = 0; i < 50 && !(File.Exists(DriverPort) && File.Exists(DevicePort)); i++)
-                Thread.Sleep(100);
+            Modules.Until(() => File.Exists(DriverPort) && File.Exists(DevicePort), 5000);
         }
 
         public void Dispose()

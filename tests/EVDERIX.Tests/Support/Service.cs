@@ -8,7 +8,6 @@ using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text;
-using System.Threading;
 using Lorrara.EVDERIX.Lib;
 
 namespace EVDERIX.Tests.Support
@@ -48,8 +47,7 @@ namespace EVDERIX.Tests.Support
             process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
-            for (int i = 0; i < 600 && !Output.Contains("EVDERIX em execução") && !process.HasExited; i++)
-                Thread.Sleep(100);
+            Modules.Until(() => Output.Contains("EVDERIX em execução") || process.HasExited, 60000);
             if (!Output.Contains("EVDERIX em execução"))
                 throw new Exception("service did not start:\n" + Output);
         }
