@@ -9,6 +9,7 @@ using System.Net.Http;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Text;
+using System.Web;
 using System.Xml;
 
 namespace Lorrara.EVDERIX
@@ -36,9 +37,10 @@ namespace Lorrara.EVDERIX
 
             if (WebOperationContext.Current != null)
             {
-                foreach (var k in WebOperationContext.Current.IncomingRequest.UriTemplateMatch.QueryParameters.Keys)
+                var query = HttpUtility.ParseQueryString(WebOperationContext.Current.IncomingRequest.UriTemplateMatch.RequestUri.Query);
+                foreach (var k in query.Keys)
                 {
-                    parametros.Add(k.ToString(), WebOperationContext.Current.IncomingRequest.UriTemplateMatch.QueryParameters[k.ToString()]);
+                    parametros.Add(k.ToString(), query[k.ToString()]);
                 }
             }
 
@@ -63,9 +65,10 @@ namespace Lorrara.EVDERIX
 
                 if (WebOperationContext.Current != null)
                 {
-                    foreach (var k in WebOperationContext.Current.IncomingRequest.UriTemplateMatch.QueryParameters.Keys)
+                    var query = HttpUtility.ParseQueryString(WebOperationContext.Current.IncomingRequest.UriTemplateMatch.RequestUri.Query);
+                    foreach (var k in query.Keys)
                     {
-                        parametros.Add(k.ToString(), WebOperationContext.Current.IncomingRequest.UriTemplateMatch.QueryParameters[k.ToString()]);
+                        parametros.Add(k.ToString(), query[k.ToString()]);
                     }
                 }
 

@@ -81,6 +81,19 @@ namespace EVDERIX.Tests
         }
 
         [Fact]
+        public void RestQueryValuesKeepEncodedEqualsSignsAndReadPlusAsSpace()
+        {
+            using (var service = new Service(new[] { "Lorrara.EVDERIX.MedidorAmostra.Generico.dll" }))
+            {
+                const string gen = "/%7BC90EFD1D-B33E-4B0E-BB74-0C61D64AC41F%7D/", query = "//Amostra[Id='{0}']/Umidade";
+                var set = service.Http("GET", gen + "SET_CONFIG?device_id=g1&path=amostras+gen&tempoLeitura=1&string=" + System.Uri.EscapeDataString(query));
+                Assert.Equal("OK", new Reply(System.Text.Encoding.UTF8.GetBytes(set.Item2))["status"]);
+                var config = new Reply(System.Text.Encoding.UTF8.GetBytes(service.Http("GET", gen + "GET_CONFIG?device_id=g1").Item2));
+                Assert.Equal(new[] { query, "amostras gen" }, new[] { config["string"], config["path"] });
+            }
+        }
+
+        [Fact]
         public void JsonEndpointAnswersJsonAndHandsTheBodyOnAndImagePageIsServed()
         {
             using (var service = Start())
