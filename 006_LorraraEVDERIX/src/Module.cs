@@ -226,7 +226,10 @@ namespace Lorrara.EVDERIX
             if (act == null)
                 return XMLTools.createErrorResponse(String.Format("action ({1}) not found: {0}", id, action));
 
+            // A module that makes a WinForms control installs its context on this thread; Mono keeps it after the request.
+            var context = System.Threading.SynchronizationContext.Current;
             var data_exec = act.execute(data);
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
 
             if (action == "SET_CONFIG")
             {

@@ -94,6 +94,28 @@ namespace EVDERIX.Tests
         }
 
         [Fact]
+        public void SetConfigStillAnswersAfterCapturesThatMadeWinFormsControls()
+        {
+            var picture = Path.Combine(Modules.WorkDir, "dshow3.png");
+            using (var bitmap = new System.Drawing.Bitmap(64, 48))
+                bitmap.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
+            System.Environment.SetEnvironmentVariable("DSHOW_CAMERA3", picture);
+            using (var service = new Service(new[] { "Lorrara.EVDERIX.Camera.DirectShow.dll", "DirectShow.Capture.dll" }))
+            {
+                const string dshow = "/%7B4C9540C5-4AE7-4FD4-9A47-DD67579D7F4B%7D/";
+                service.Http("GET", dshow + "SET_CONFIG?device_id=cam3&ip=3");
+                for (var i = 0; i < 20; i++)
+                    Assert.Contains("<result name=\"image\">", service.Http("GET", dshow + "CAPTURAR_IMAGEM?device_id=cam3").Item2);
+                for (var i = 0; i < 5; i++)
+                {
+                    var set = System.Threading.Tasks.Task.Run(() => service.Http("GET", dshow + "SET_CONFIG?device_id=cam4&ip=4"));
+                    Assert.True(set.Wait(10000), "SET_CONFIG did not answer within 10 s");
+                    Assert.Contains("<result name=\"status\">OK</result>", set.Result.Item2);
+                }
+            }
+        }
+
+        [Fact]
         public void JsonEndpointAnswersJsonAndHandsTheBodyOnAndImagePageIsServed()
         {
             using (var service = Start())
