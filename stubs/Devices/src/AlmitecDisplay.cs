@@ -57,6 +57,7 @@ namespace Devices
                 {
                     var end = Array.IndexOf(data, (byte)0, 4);
                     Text = PanelText.Decode(data, 4, (end < 0 ? data.Length : end) - 4);
+                    Console.WriteLine(Text);
                     reply = new byte[] { 0x55, 0xAA, 0x05, 0x00 };
                 }
                 else

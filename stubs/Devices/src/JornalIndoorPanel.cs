@@ -73,6 +73,7 @@ namespace Devices
                 {
                     var text = new string(buffer.Skip(start).Take(i - start).Select(b => (char)b).ToArray());
                     lock (Messages) { Messages.Add(text); Text = text; }
+                    Console.WriteLine(text);
                     buffer.RemoveRange(0, i + BodyEnd.Length);
                     Parse();
                     return;

@@ -59,6 +59,7 @@ namespace Devices
                 Send(stream, Status(id, 9));
                 Thread.Sleep(200);
                 lock (Pages) Pages.Add(id + " " + page.GetAttribute("message"));
+                Console.WriteLine(id + " " + page.GetAttribute("message"));
                 Send(stream, Status(id, 0));
             }
         }

@@ -45,6 +45,7 @@ namespace Devices
                     else if (cmd == 0x41)
                     {
                         Screen = new List<string>(drawing);
+                        Console.WriteLine(string.Join(" | ", Screen));
                         Refreshes++;
                     }
                     else if (cmd == 0x30)

@@ -80,6 +80,7 @@ namespace Devices
                 for (options = 0; options < body.Count && body[options] == 0xAA; options += body[options + 1] == 0x40 ? 3 : 2) { }
             Options = BitConverter.ToString(body.Take(options).ToArray()).Replace("-", "");
             Text = PanelText.Decode(body.ToArray(), options, body.Count - options);
+            Console.WriteLine(Text);
         }
 
         private static int Bcc(byte[] frame, int from, int to)
