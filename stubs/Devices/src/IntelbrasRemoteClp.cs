@@ -97,9 +97,12 @@ namespace Devices
                 lock (Relays)
                 {
                     if (Tags.Count == 0) return;
-                    var tag = Tags.Dequeue();
+                    var tag = Tags.Peek();
                     var block = "0000000000" + "0A" + new string('0', 32) + Hex(id) + Hex(1) + Hex(tag[0]) + Hex(tag[1]) + "01" + "00" + new string('0', 16);
-                    writer.WriteLine("evento_prot_sca|tam:" + (block.Length + 55) + "|usuario:" + block + "|data:" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "|");
+                    // A client that has gone ends this sender; the tag waits for the next connection.
+                    try { writer.WriteLine("evento_prot_sca|tam:" + (block.Length + 55) + "|usuario:" + block + "|data:" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "|"); }
+                    catch { return; }
+                    Tags.Dequeue();
                 }
             }
         }
