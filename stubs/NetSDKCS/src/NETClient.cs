@@ -221,6 +221,9 @@ namespace NetSDKCS
                 answer = null;
                 lock (this)
                 {
+                    // Before LISTEN goes out: the device may push its first events right behind its answer.
+                    if (line == "LISTEN" || line == "UNLISTEN")
+                        listening = line == "LISTEN";
                     try { writer.WriteLine(line); }
                     catch (Exception ex) { OriginalSDK.LastError = "NET_NETWORK_ERROR: " + ex.Message; return false; }
                     string reply;
@@ -236,8 +239,6 @@ namespace NetSDKCS
                         return false;
                     }
                     answer = fields.Length > 1 ? fields[1] : "";
-                    if (line == "LISTEN" || line == "UNLISTEN")
-                        listening = line == "LISTEN";
                     return true;
                 }
             }
