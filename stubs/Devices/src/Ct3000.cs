@@ -23,10 +23,27 @@ namespace Devices
             }
         }
 
-        /// <summary>args: port user password [channel:ENTRY|EXIT:card ...]</summary>
+        /// <summary>
+        /// args: port user password [channel:ENTRY|EXIT:card ...]. Each line read on stdin, channel:ENTRY|EXIT:card,
+        /// is a card read now.
+        /// </summary>
         public static IDisposable Start(string[] args)
         {
-            return new Ct3000(int.Parse(args[0]), args[1], args[2], args.Skip(3).ToArray());
+            var controller = new Ct3000(int.Parse(args[0]), args[1], args[2], args.Skip(3).ToArray());
+            new System.Threading.Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null)
+                {
+                    var parts = line.Trim().Split(':');
+                    int channel;
+                    if (parts.Length == 3 && int.TryParse(parts[0], out channel) && (parts[1] == "ENTRY" || parts[1] == "EXIT"))
+                        controller.Swipe(channel, parts[1], parts[2]);
+                    else
+                        Console.Error.WriteLine("expected channel:ENTRY|EXIT:card, got " + line);
+                }
+            }) { IsBackground = true }.Start();
+            return controller;
         }
 
         /// <summary>A card read at the reader of the door in this channel, in this direction (ENTRY or EXIT).</summary>
