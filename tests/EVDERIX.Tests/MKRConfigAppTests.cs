@@ -54,6 +54,8 @@ namespace EVDERIX.Tests
                     }
                 };
                 timer.Start();
+                // As in TesteBalancaTests: no WinForms context (the form's, or an earlier message box's) for Mono's HTTP client to wait on.
+                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
                 action();
             }
             return texts;
@@ -139,8 +141,6 @@ namespace EVDERIX.Tests
                 var saved = File.ReadAllText(Path.Combine(dir, "muc.xml"));
                 using (var form = new ConfiguracaoMUC())
                 {
-                    // As in TesteBalancaTests: no WinForms context for Mono's HTTP client to wait on.
-                    System.Threading.SynchronizationContext.SetSynchronizationContext(null);
                     form.Show();
                     Assert.Equal(server.Url, Find<TextBox>(form, "edServidor").Text);
                     var ambiente = Find<ComboBox>(form, "cbAmbiente");

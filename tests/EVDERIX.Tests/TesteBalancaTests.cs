@@ -60,6 +60,9 @@ namespace EVDERIX.Tests
                     }
                 };
                 timer.Start();
+                // Mono's HTTP client may post its completion to the WinForms context that the form or an earlier
+                // message box installed, which this thread, blocked in the form's WCF call, never runs: it times out.
+                SynchronizationContext.SetSynchronizationContext(null);
                 action();
             }
             return texts;
@@ -78,9 +81,6 @@ namespace EVDERIX.Tests
                 {
                     using (var form = new SetConfigPainelIndoo(Id) { endereco = endereco })
                     {
-                        // Mono's HTTP client may post its completion to the WinForms context the form installed,
-                        // which this thread, blocked in the form's WCF call, never runs: the call then times out.
-                        SynchronizationContext.SetSynchronizationContext(null);
                         form.txtDeviceID.Text = device;
                         body(form);
                     }
