@@ -208,15 +208,18 @@ namespace Lorrara.EVDERIX.Clp.Capital
             }
 
         /// <summary>
-        /// Sends the command and returns the next reply line; the write is locked, the read is not.
+        /// Sends the command and returns the next reply line; the write and the read share one lock.
         /// </summary>
         public string WriteFromHexReadReturn(string hex)
         {
             hex = hex.Replace(" ", "");
 
-            WriteLineHex(hex);
+            lock (Config)
+            {
+                WriteLineHex(hex);
 
-            return ReadLine();
+                return ReadLine();
+            }
         }
 
         public void WriteLineHex(string valor)
@@ -281,6 +284,8 @@ namespace Lorrara.EVDERIX.Clp.Capital
                 DisposeThread();
 
                 _tcpClient = new TcpClient(Config.Ip, Config.Porta);
+                // The close thread waits for the same lock as a read, so a silent device must not block a read forever.
+                _tcpClient.ReceiveTimeout = TOTAL_MILISEGUNDOS_TIMEOUT;
                 _s = _tcpClient.GetStream();
                 _sr = new StreamReader(_s);
 
@@ -298,7 +303,7 @@ namespace Lorrara.EVDERIX.Clp.Capital
         internal void BusDisconnect()
         {
             
-            lock (this)
+            lock (Config)
             {
                 if (_sr != null)
             {
