@@ -225,7 +225,7 @@ namespace Lorrara.EVDERIX.Lib
             document.AppendChild(node);
 
             node = document.CreateElement("detail");
-            node.InnerXml = error;
+            node.InnerText = error;
             document["error"].AppendChild(node);
          
             return System.Text.Encoding.UTF8.GetBytes(document.InnerXml);
