@@ -49,8 +49,8 @@ namespace Lorrara.EVDERIX.Camera.Sony.SNC
             {
                 using (var stream = new MemoryStream(webClient.DownloadData(url)))
                 {
-                    var img = Image.FromStream(stream);
-                    img = Resize(img, 300, 240);
+                    using (var original = Image.FromStream(stream))
+                    using (var img = Resize(original, 300, 240))
 
                     //Compacta a imagem
                     using (var convert_stream = new MemoryStream())
