@@ -138,10 +138,10 @@ namespace Lorrara.EVDERIX.JornalIndoor
                 return "Não foi possível realizar a leitura mínima.";
             }
 
-            if (arrayBuffer[1] != null && arrayBuffer[1].Length > InitialPos)
+            if (arrayBuffer[1] != null && arrayBuffer[1].Length > InitialPos && arrayBuffer[1].Length >= InitialPos + Length)
             {
                 // Takes Length characters starting at InitialPos, e.g. "ABCD12345" with 4 and 5
-                // gives "12345"; a shorter entry makes Substring throw.
+                // gives "12345"; a shorter entry counts as "0".
                 pesoAtual = arrayBuffer[1].Substring(InitialPos, Length);
             }
             else
@@ -157,7 +157,7 @@ namespace Lorrara.EVDERIX.JornalIndoor
             {
                 String nextPesoAtual = "0";
 
-                if (arrayBuffer[counter] != null && arrayBuffer[counter].Length > InitialPos)
+                if (arrayBuffer[counter] != null && arrayBuffer[counter].Length > InitialPos && arrayBuffer[counter].Length >= InitialPos + Length)
                 {
                     nextPesoAtual = arrayBuffer[counter].Substring(InitialPos, Length);
                 }
