@@ -159,12 +159,20 @@ namespace Lorrara.EVDERIX.JornalIndoor
         /// </summary>
         void serialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            if (!(sender is SerialPort))
+            SerialPort port = sender as SerialPort;
+            if (port == null)
             {
                 return;
             }
 
-            Console.WriteLine(_serialPort.ReadExisting());
+            try
+            {
+                Console.WriteLine(port.ReadExisting());
+            }
+            catch (InvalidOperationException)
+            {
+                // The port was closed while the event was being handled.
+            }
 
         }
 
