@@ -13,7 +13,8 @@ namespace Lorrara.EVDERIX.Dortelio.CLP.Etech
         {
             // A missing key throws KeyNotFoundException, and a non-numeric code throws
             // FormatException.
-            EtechUtil.GravarTag(Convert.ToInt32(parameters["codigoProcesso"]), parameters["placa"]);
+            if (!EtechUtil.GravarTag(Convert.ToInt32(parameters["codigoProcesso"]), parameters["placa"]))
+                throw new InvalidOperationException("Não foi possível gravar a tag.");
 
             // Clearing first leaves "result" as the only key in the reply.
             parameters.Clear();
