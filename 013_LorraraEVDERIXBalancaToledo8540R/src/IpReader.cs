@@ -131,6 +131,8 @@ namespace Lorrara.EVDERIX.Balanca.Toledo8540Remota
 
             // Garantir que uma thread foi cancelada antes de abrir uma nova
             this.DisposeThread();
+            if (this.Status)
+                this.StartThread();
             // Para evitar problema de abertura no startup do EVDERIX
             for (int i = 0; !this.Status && i < 4; i++)
             {
