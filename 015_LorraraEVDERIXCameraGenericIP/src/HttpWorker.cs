@@ -61,7 +61,9 @@ namespace Lorrara.EVDERIX.Camera.GenericIP
                             if (!string.IsNullOrEmpty(this.Config.Cortar))
                             {
                                 var coordenadas = this.Config.Cortar.Split(';');
-                                imagemFinal = CropImage(imagemFinal, new Rectangle(Convert.ToInt32(coordenadas[0]), Convert.ToInt32(coordenadas[1]), Convert.ToInt32(coordenadas[2]), Convert.ToInt32(coordenadas[3])));
+                                Image imagemCortada = CropImage(imagemFinal, new Rectangle(Convert.ToInt32(coordenadas[0]), Convert.ToInt32(coordenadas[1]), Convert.ToInt32(coordenadas[2]), Convert.ToInt32(coordenadas[3])));
+                                imagemFinal.Dispose();
+                                imagemFinal = imagemCortada;
                             }
                         }
                         catch (Exception e)
@@ -74,7 +76,9 @@ namespace Lorrara.EVDERIX.Camera.GenericIP
                         {
                             if (!string.IsNullOrEmpty(this.Config.Largura) && !string.IsNullOrEmpty(this.Config.Altura))
                             {
-                                imagemFinal = Resize(imagemFinal, Convert.ToInt32(this.Config.Largura), Convert.ToInt32(this.Config.Altura));
+                                Image imagemRedimensionada = Resize(imagemFinal, Convert.ToInt32(this.Config.Largura), Convert.ToInt32(this.Config.Altura));
+                                imagemFinal.Dispose();
+                                imagemFinal = imagemRedimensionada;
                             }
                         }
                         catch (Exception e)
@@ -92,6 +96,7 @@ namespace Lorrara.EVDERIX.Camera.GenericIP
                         imagemComprimida = ConversaoImagemHelper.CompactImage(imagemFinal);
                     }
 
+                    imagemFinal.Dispose();
                     dictionary["image"] = Convert.ToBase64String(imagemComprimida);
                 }
             }
