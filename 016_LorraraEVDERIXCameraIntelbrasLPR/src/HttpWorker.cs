@@ -28,6 +28,7 @@ namespace Lorrara.EVDERIX.Camera.IntelbrasLPR
             // Reset before triggering so a flag left over from an earlier capture cannot end the
             // wait early.
             isCapturaExecutada = false;
+            eventInfoCaptura = null;
             CapturaImagem();
 
             for (int i = 0; i < 20; i++)
@@ -39,8 +40,8 @@ namespace Lorrara.EVDERIX.Camera.IntelbrasLPR
                 }
             }
 
-            // After a timeout this may still hold a previous capture's buffer, since it is not
-            // cleared here.
+            // This is cleared before triggering, so after a timeout it holds no previous capture's
+            // buffer.
             if (eventInfoCaptura != null && eventInfoCaptura.Buffer != null)
             {
                 using (MemoryStream ms = new MemoryStream(eventInfoCaptura.Buffer))
