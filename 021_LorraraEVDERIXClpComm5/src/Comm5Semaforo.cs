@@ -45,7 +45,7 @@ namespace Lorrara.EVDERIX.Clp.Comm5
                         {
                             return StatusCancela.ABERTO.ToString();
                         }
-                        else if (ModbusIp.LeituraSaida(GetPosicaoVerde()))
+                        else if (ModbusIp.LeituraSaida(posicaoVerde))
                         {
                             return StatusCancela.ABERTO.ToString();
                         }
