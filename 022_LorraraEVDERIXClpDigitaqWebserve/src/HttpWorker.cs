@@ -212,11 +212,11 @@ namespace Lorrara.EVDERIX.Clp.DigitaqWebserver2
 
         private string DoRequest(string url)
         {
-            var httpClient = GetClient();
-            var msg = CreateHttpRequest(url);
+            using (var httpClient = GetClient())
+            using (var msg = CreateHttpRequest(url))
             // The async send is waited on, so every device command blocks its caller until the
             // board answers.
-            HttpResponseMessage response = httpClient.SendAsync(msg).GetAwaiter().GetResult();
+            using (HttpResponseMessage response = httpClient.SendAsync(msg).GetAwaiter().GetResult())
             if (response.IsSuccessStatusCode)
             {
                 // Every successful request, including status reads, waits one second before the
