@@ -134,6 +134,7 @@ namespace Lorrara.EVDERIX.Clp.HI.DIO605
 		/// </summary>
 		private Int16 GetConfigShortValue(String param, Int16 defaultValue)
 		{
+			if (param == null) return defaultValue;
 			try
 			{
 				return Convert.ToInt16(param);
