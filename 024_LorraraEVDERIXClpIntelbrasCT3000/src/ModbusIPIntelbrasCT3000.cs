@@ -390,13 +390,16 @@ namespace Lorrara.EVDERIX.Clp.IntelbrasCT3000
         public EventInfo GetLastTag(int door, EM_ACCESS_CTL_EVENT_TYPE eventType)
         {
             EventInfo retorno = null;
-            foreach (var item in _tags)
+            lock (_tags)
             {
-                if (!item.Key.Equals(Tuple.Create(door, eventType)))
-                    continue;
+                foreach (var item in _tags)
+                {
+                    if (!item.Key.Equals(Tuple.Create(door, eventType)))
+                        continue;
 
-                retorno = item.Value;
-                break;
+                    retorno = item.Value;
+                    break;
+                }
             }
 
             return retorno;
@@ -409,17 +412,20 @@ namespace Lorrara.EVDERIX.Clp.IntelbrasCT3000
         public void RemoveLastTag(int door, EM_ACCESS_CTL_EVENT_TYPE eventType)
         {
             Tuple<int, EM_ACCESS_CTL_EVENT_TYPE> tupleRemove = null;
-            foreach (var item in _tags)
+            lock (_tags)
             {
-                if (!item.Key.Equals(Tuple.Create(door, eventType)))
-                    continue;
+                foreach (var item in _tags)
+                {
+                    if (!item.Key.Equals(Tuple.Create(door, eventType)))
+                        continue;
 
-                tupleRemove = item.Key;
-                break;
+                    tupleRemove = item.Key;
+                    break;
+                }
+
+                if (tupleRemove != null)
+                    _tags.Remove(tupleRemove);
             }
-
-            if (tupleRemove != null)
-                _tags.Remove(tupleRemove);
         }
 
         /// <summary>
@@ -496,8 +502,11 @@ namespace Lorrara.EVDERIX.Clp.IntelbrasCT3000
                 cInfo.password = info.password;
                 cInfo.user_id = info.user_id;
                 cInfo.error_code = info.error_code;
-                RemoveLastTag(cInfo.door,cInfo.access_type);
-                _tags.Add(Tuple.Create(cInfo.door,cInfo.access_type),cInfo);
+                lock (_tags)
+                {
+                    RemoveLastTag(cInfo.door,cInfo.access_type);
+                    _tags.Add(Tuple.Create(cInfo.door,cInfo.access_type),cInfo);
+                }
             }
         }
         #endregion
