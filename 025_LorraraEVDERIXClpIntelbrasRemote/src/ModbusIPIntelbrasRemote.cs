@@ -177,13 +177,16 @@ namespace Lorrara.EVDERIX.Clp.IntelbrasRemote
                 _s.Write(bytes, 0, bytes.Length);
 
                 // The login reply must be one CRLF-terminated line; any error code other than OK
-                // throws, and the socket stays open.
+                // closes the connection and throws.
                 var responseLogin = _sr.ReadLine();
                 var retLogin = ConverteRetornoLogin(responseLogin);
 
                 if (retLogin.erro != LoginCommand.ErroLogin.OK)
                 {
                     Logger.Log("Não foi possivel realizar o Login. Retorno: " + retLogin.erro, EventLogEntryType.Information);
+                    _sr.Close();
+                    _tcpClient.Close();
+                    _tcpClient = null;
                     throw new Exception("Não foi possivel realizar o Login. Retorno: " + retLogin.erro);
                 }
             }
@@ -349,7 +352,7 @@ namespace Lorrara.EVDERIX.Clp.IntelbrasRemote
                 return eventoRetorno;
             }
 
-            if (_tcpClient.Available == 0)
+            if (_tcpClient.Available == 0 && _sr.Peek() < 0)
             {
                 return null;
             }
