@@ -170,7 +170,8 @@ namespace Lorrara.EVDERIX.Clp.SaturnoGPIO
             var resposta = new char[10];
             // Reads 10 chars through the StreamReader, so each char is a decoded character, not
             // necessarily the raw byte.
-            _sr.ReadBlock(resposta, 0, 10);
+            int lidos = _sr.ReadBlock(resposta, 0, 10);
+            if (lidos < 10) return SensorSaturnoGPIO.StatusSensor.INDEFINIDO;
             string respostaEmSring = string.Empty;
 
             for (int i = 0; i != resposta.Length; i++)
