@@ -61,9 +61,9 @@ namespace Lorrara.EVDERIX.Clp.ToledoPcLink7
         public StatusCancela GetStatus()
         {
             var status = GetStatus(ModbusIp.Leitura());
-            if (status == EstadoCancelaMCA.Aberta)
+            if (status == EstadoCancelaMCA.Aberta || status == EstadoCancelaMCA.Subindo)
                 return StatusCancela.ABERTO;
-            else if (status == EstadoCancelaMCA.Fechada || status == EstadoCancelaMCA.Subindo || status == EstadoCancelaMCA.Descendo)
+            else if (status == EstadoCancelaMCA.Fechada || status == EstadoCancelaMCA.Descendo)
                 return StatusCancela.FECHADO;
 
             throw new Exception(string.Format("Status de cancela desconhecido: {0}", status.ToString()));
@@ -112,7 +112,7 @@ namespace Lorrara.EVDERIX.Clp.ToledoPcLink7
                 for (int i = 0; i < 3; i++)
                 {
                     Thread.Sleep(900);
-                    if (GetStatusSensor(ModbusIp.Leitura()) == EstadoSensorMCA.Ocultado)
+                    if (GetStatus() == StatusCancela.FECHADO)
                         return response;
                 }
             }
