@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -113,7 +114,7 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Generico
         {
             StringBuilder xmlStr = new StringBuilder();
             xmlStr.AppendLine(("<param name=\"data\">" + dataModif + "</param>"));
-            xmlStr.AppendLine(("<param name=\"resultado\">" + resultado + "</param>"));
+            xmlStr.AppendLine(("<param name=\"resultado\">" + SecurityElement.Escape(resultado) + "</param>"));
             return xmlStr.ToString();
         }
 
