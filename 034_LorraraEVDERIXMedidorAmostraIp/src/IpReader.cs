@@ -94,8 +94,8 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Ip
              // Any parse failure above leaves only the rules read so far, possibly none.
              reader.Amostras = amostraConfigs.ToArray();
             // Setting Config closes and reopens the connection with the new port.
-            Config = _config;
             this.InfoReader = reader;
+            Config = _config;
         }
 
         public override void done()
@@ -420,13 +420,18 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Ip
         {
             try
             {
-                while (Status)
+                TcpClient client = _tcpClient;
+                while (Status && _tcpClient == client)
                 {
                     if (_config.IdleTime > 0)
                     {
                         Thread.Sleep(_config.IdleTime * 1000);
                     }
-                    Close();
+                    lock (this)
+                    {
+                        if (_tcpClient == client)
+                            Close();
+                    }
                 }
             }
             catch (ThreadInterruptedException ex)
