@@ -27,8 +27,7 @@ namespace Lorrara.EVDERIX.OCR.IntelbrasLPR
             isCapturaExecutada = false;
             this.CapturaImagem(); 
 
-            // Polls once per second for at most 20 seconds; on timeout the last known event info
-            // is still used.
+            // Polls once per second for at most 20 seconds; on timeout no plate is reported.
             for (int k = 0; k < 20; k++)
             {
                 System.Threading.Thread.Sleep(1000);
@@ -38,7 +37,7 @@ namespace Lorrara.EVDERIX.OCR.IntelbrasLPR
                 }
             }
 
-            if (this.eventInfoCaptura != null && !String.IsNullOrEmpty(this.eventInfoCaptura.PlateNumber))
+            if (isCapturaExecutada && this.eventInfoCaptura != null && !String.IsNullOrEmpty(this.eventInfoCaptura.PlateNumber))
             {
                 parameters.Add("placa", this.eventInfoCaptura.PlateNumber);
             }
