@@ -164,6 +164,7 @@ namespace Lorrara.EVDERIX.OCR.IntelbrasLPRBase
                 // along with the login handle. That lets iniciaMonitoramentoCamera subscribe again
                 // after the next login.
                 this.m_EventID = IntPtr.Zero;
+                this.ms_IsListen = false;
             }
         }
 
