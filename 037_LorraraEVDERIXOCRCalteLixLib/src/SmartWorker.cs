@@ -113,7 +113,10 @@ namespace Lorrara.EVDERIX.OCR.CalteLixLib
                 consoleProcess.BeginOutputReadLine();
                 // Waits at most ten seconds; a slow run is killed and whatever output arrived so
                 // far is used.
-                consoleProcess.WaitForExit(10_000); // Timeout de 10s
+                if (consoleProcess.WaitForExit(10_000)) // Timeout de 10s
+                {
+                    consoleProcess.WaitForExit();
+                }
                 if (!consoleProcess.HasExited)
                 {
                     try { consoleProcess.Kill(); } catch { }
