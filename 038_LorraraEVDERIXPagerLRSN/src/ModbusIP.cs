@@ -182,7 +182,7 @@ namespace Lorrara.EVDERIX.Pager.LRSN
                 {
                     // Until the first EINPROGRESS arrives the loop reads directly, relying on the
                     // 3 s read timeout.
-                    if (flagSleep && this._tcpClient.Available == 0)
+                    if (flagSleep && this._tcpClient.Available == 0 && this._sr.Peek() < 0)
                     {
                         // Waits in one-second steps while no data is pending and the last progress
                         // update is under 60 s old.
@@ -195,7 +195,7 @@ namespace Lorrara.EVDERIX.Pager.LRSN
 
 
                     // Only reached once the 60 s window has passed with nothing pending.
-                    if (flagSleep && this._tcpClient.Available == 0)
+                    if (flagSleep && this._tcpClient.Available == 0 && this._sr.Peek() < 0)
                     {
                         if (DateTime.Now.Subtract(dtUltimaResposta).TotalMilliseconds >= TIMEOUT_PAGEREPROGRESS)
                         {
