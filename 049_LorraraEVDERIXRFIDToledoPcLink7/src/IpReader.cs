@@ -47,7 +47,7 @@ namespace Lorrara.EVDERIX.RFID.ToledoPcLink7
         private static extern int Update_Canal(int Canal);
 
         [DllImport("PClink7.dll")]
-        private static extern string Tag_Canal(int Canal);
+        private static extern IntPtr Tag_Canal(int Canal);
 
         [DllImport("PClink7.dll")]
         private static extern int Seta_Ip(string IPStr);
@@ -181,7 +181,7 @@ namespace Lorrara.EVDERIX.RFID.ToledoPcLink7
                     // A nonzero update result leaves the plate empty, which sends the loop into
                     // another attempt without raising an error.
                     if (Update_Canal(_canal.Value) == 0)
-                        placa = Tag_Canal(_canal.Value);
+                        placa = Marshal.PtrToStringAnsi(Tag_Canal(_canal.Value));
                 }
                 catch (Exception ex)
                 {
