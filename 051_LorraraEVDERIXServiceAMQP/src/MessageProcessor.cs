@@ -20,31 +20,38 @@ namespace Lorrara.EVDERIX.Service.AMQP
 
         internal async void ProcessMessage(string destination, Message message, Address address)
         {
-            // Criar connection para poder enviar a mensagem de resposta
-            var connection = await new ConnectionFactory().CreateAsync(address).ConfigureAwait(false);
-            // Obs "_RESPONSE"
-            var target = new Target { Address = destination.Replace("_REQUEST", "_RESPONSE"), Dynamic = false, Capabilities = new Symbol[] { new Symbol("queue") } };
-
-            var session = ((IConnection)connection).CreateSession();
-            var sender = session.CreateSender("sender-link", target, null);
-
-            if (Opcoes.Instance.TraceAMQPEvents)
+            try
             {
-                // Frame level sends every frame to the listener, and the setting is global to the
-                // library, so it stays on for later messages too.
-                Trace.TraceLevel = TraceLevel.Frame;
-                Trace.TraceListener = delegate (TraceLevel l, string f, object[] a) { Logger.Log(String.Format(f, a), System.Diagnostics.EventLogEntryType.Information); };
+                // Criar connection para poder enviar a mensagem de resposta
+                var connection = await new ConnectionFactory().CreateAsync(address).ConfigureAwait(false);
+                // Obs "_RESPONSE"
+                var target = new Target { Address = destination.Replace("_REQUEST", "_RESPONSE"), Dynamic = false, Capabilities = new Symbol[] { new Symbol("queue") } };
+
+                var session = ((IConnection)connection).CreateSession();
+                var sender = session.CreateSender("sender-link", target, null);
+
+                if (Opcoes.Instance.TraceAMQPEvents)
+                {
+                    // Frame level sends every frame to the listener, and the setting is global to the
+                    // library, so it stays on for later messages too.
+                    Trace.TraceLevel = TraceLevel.Frame;
+                    Trace.TraceListener = delegate (TraceLevel l, string f, object[] a) { Logger.Log(String.Format(f, a), System.Diagnostics.EventLogEntryType.Information); };
+                }
+
+                // Failures inside command handling come back as a message rather than an exception, so
+                // the send below still runs.
+                var resp = ExecuteCommand(message);
+                sender.Send(resp);
+
+                // Finalizando conexões
+                sender.Close();
+                session.Close();
+                connection.Close();
             }
-
-            // Failures inside command handling come back as a message rather than an exception, so
-            // the send below still runs.
-            var resp = ExecuteCommand(message);
-            sender.Send(resp);
-
-            // Finalizando conexões
-            sender.Close();
-            session.Close();
-            connection.Close();
+            catch (Exception e)
+            {
+                Logger.Log(e.ToString(), System.Diagnostics.EventLogEntryType.Error);
+            }
         }
 
         private Message ExecuteCommand(Message message)
