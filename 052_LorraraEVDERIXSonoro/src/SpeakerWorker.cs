@@ -12,6 +12,8 @@ namespace Lorrara.EVDERIX.Sonoro
     {
         public Config Config = new Config();
 
+        private static readonly object TmpFileLock = new object();
+
         [Flags]
         public enum PlaySoundFlags
         {
@@ -54,9 +56,9 @@ namespace Lorrara.EVDERIX.Sonoro
 
         public void EmitirSom(IDictionary<string, string> dictionary, byte[] data)
         {
-            // Locking on the instance serializes calls on one worker, which all share the same
+            // Locking on a shared object serializes calls on all workers, which all share the same
             // temp file path.
-            lock (this)
+            lock (TmpFileLock)
             {
                 // Fixed file name: each call overwrites the previous file, and it is deleted in
                 // the finally block.
@@ -67,8 +69,8 @@ namespace Lorrara.EVDERIX.Sonoro
 
                     var voz = new SpVoice();
                     var speechStream = new SpFileStream();
-                    // Speech is rendered to a WAV file rather than straight to a device, then
-                    // played from that file.
+                    // Speech is rendered to a WAV file rather than straight to a device, unless a
+                    // speaker is chosen below, then played from that file.
                     speechStream.Open(tmpFile, SpeechStreamFileMode.SSFMCreateForWrite);
                     voz.AudioOutputStream = speechStream;
 
@@ -80,7 +82,7 @@ namespace Lorrara.EVDERIX.Sonoro
                             // overrides an earlier one.
                             if (Config.Speaker.ToUpper().Equals(token.GetDescription().ToUpper()))
                             {
-                                voz.Voice = (SpObjectToken)token;
+                                voz.AudioOutput = (SpObjectToken)token;
                             }
                         }
                     }

@@ -55,6 +55,14 @@ namespace SpeechLib
         public SpFileStream AudioOutputStream { get; set; }
         public SpObjectToken Voice { get; set; }
 
+        /// <summary>A sound card: setting one drops AudioOutputStream, so Speak plays on that card (ALSA_CARD).</summary>
+        public SpObjectToken AudioOutput
+        {
+            get { return audioOutput; }
+            set { audioOutput = value; AudioOutputStream = null; }
+        }
+        private SpObjectToken audioOutput;
+
         /// <summary>espeak-ng's voices: description = the voice's name, id = its language.</summary>
         public SpObjectToken[] GetVoices()
         {
@@ -76,10 +84,10 @@ namespace SpeechLib
         {
             var arguments = "--stdin" + (Voice != null ? " -v " + Voice.Id : "") +
                 (AudioOutputStream != null ? " -w \"" + AudioOutputStream.FileName + "\"" : "");
-            Run(arguments, text ?? "");
+            Run(arguments, text ?? "", AudioOutput != null ? AudioOutput.Id : null);
         }
 
-        private static string Run(string arguments, string input)
+        private static string Run(string arguments, string input, string card = null)
         {
             var info = new ProcessStartInfo("espeak-ng", arguments)
             {
@@ -88,6 +96,8 @@ namespace SpeechLib
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             };
+            if (card != null)
+                info.EnvironmentVariables["ALSA_CARD"] = card;
             using (var process = Process.Start(info))
             {
                 var bytes = Encoding.UTF8.GetBytes(input ?? "");
