@@ -48,6 +48,7 @@ namespace Lorrara.MKR.Kernel {
         }
         
         bool isConfigure = false;
+        bool backupOk = false;
         public override void Configure() {
             isConfigure = false;
             tempPath = UtilUpdate.GetPathLocal(ambiente, true);
@@ -105,6 +106,7 @@ namespace Lorrara.MKR.Kernel {
                         CommonsUpdate.Util.CreateDirectory(new DirectoryInfo(basePath));
                     }
 
+                    backupOk = false;
                     bool sizeOk = IsMinSize ( backupPath );
                     
                     if ( sizeOk ) {
@@ -126,6 +128,7 @@ namespace Lorrara.MKR.Kernel {
                         if (sizeOk) {
                             Log("iniciar backup da base local em: " + backupPath);
                             CommonsUpdate.Util.DirectoryCopy(_ambPrd.GetPath(), backupPath, true, log);
+                            backupOk = true;
                         }
                     }  else {
                         log.AppendLine ("diretório local de execução não encontrado, cópia local e de backup ignorado");
@@ -158,10 +161,13 @@ namespace Lorrara.MKR.Kernel {
                     CommonsUpdate.Util.DirectoryCopy(basePath, _ambPrd.GetPath(), true, log);
                 }catch(Exception ex){
                     Log("falha ao realizar cópia local: " + ex.Message, ex);
-                    Log("Voltando backup");
-                    
-                    CommonsUpdate.Util.DirectoryCopy(backupPath, _ambPrd.GetPath(), true, log);
-                    throw new Exception ("volta de backup concluída", ex);
+                    if (backupOk) {
+                        Log("Voltando backup");
+                        
+                        CommonsUpdate.Util.DirectoryCopy(backupPath, _ambPrd.GetPath(), true, log);
+                        throw new Exception ("volta de backup concluída", ex);
+                    }
+                    throw;
                 }
                 
                 try {
