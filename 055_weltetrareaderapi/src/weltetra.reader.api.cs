@@ -1420,6 +1420,11 @@ namespace weltetra.reader.api {
                     if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ode.Message, closeType));
                     break;
                 }
+                catch (InvalidOperationException ioe) {
+                    UnSetReaderState(ReaderState.All);
+                    if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ioe.Message, closeType));
+                    break;
+                }
                 bool bResponseRequired;
                 int nLength = GetPacket(sndBuf, out bResponseRequired);
                 if (nLength > 0) {
