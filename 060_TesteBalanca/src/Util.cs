@@ -377,7 +377,6 @@ namespace TesteBalanca
             {
                 child = doc.CreateElement("param");
                 child.SetAttribute("name", "macros");
-                child.InnerText = printerName;
 
                 XmlDocumentFragment fragment = doc.CreateDocumentFragment();
                 // Assigning InnerXml parses macros as XML markup rather than text. It must
