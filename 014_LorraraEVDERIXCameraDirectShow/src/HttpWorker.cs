@@ -79,6 +79,7 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
                 // freed.
                 try
                 {
+                    bitmap.Dispose();
                     capture.Dispose();
                 }
                 catch { }

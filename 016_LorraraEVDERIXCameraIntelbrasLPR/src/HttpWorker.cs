@@ -48,10 +48,13 @@ namespace Lorrara.EVDERIX.Camera.IntelbrasLPR
                 {
                     try
                     {
-                        byte[] imagemCompactada =
-                            ConversaoImagemHelper.CompactImage(Bitmap.FromStream(ms));
+                        using (Image imagem = Bitmap.FromStream(ms))
+                        {
+                            byte[] imagemCompactada =
+                                ConversaoImagemHelper.CompactImage(imagem);
 
-                        dictionary["image"] = Convert.ToBase64String(imagemCompactada);
+                            dictionary["image"] = Convert.ToBase64String(imagemCompactada);
+                        }
                     }
                     catch (Exception e)
                     {

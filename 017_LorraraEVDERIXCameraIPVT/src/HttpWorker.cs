@@ -31,7 +31,7 @@ namespace Lorrara.EVDERIX.Camera.IPVT
             {
                 using (MemoryStream stream = new MemoryStream(_webClient.DownloadData(url)))
                 {
-                    image = Image.FromStream(stream);
+                    using (image = Image.FromStream(stream))
 
                     using (MemoryStream stream2 = new MemoryStream())
                     {
