@@ -135,8 +135,7 @@ namespace Lorrara.EVDERIX.Clp.ToledoPcLink6
                 for (int j = 0; j < 3; j++)
                 {
                     Thread.Sleep(900);
-                    // Closing also accepts PRESENTE on the confirmation sensor as success.
-                    if (ModbusIp.GetStatus(this.GetPositionSensor()) == StatusSensor.PRESENTE)
+                    if (GetStatus() == StatusCancela.FECHADO)
                         return ret;
                 }
             }
