@@ -653,9 +653,8 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 
 		internal void BusDisconnect()
 		{
-			// Locks this object, not Config, so the close can run while a write or read holds the
-			// Config lock.
-			lock (this)
+			// Locks Config, as writes and reads do, so the close never runs in the middle of a command.
+			lock (Config)
 			{
 				if (_tcpClient == null)
 				{
