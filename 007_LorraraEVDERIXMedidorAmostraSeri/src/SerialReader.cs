@@ -106,11 +106,10 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Serial {
                 // ignored
             }
             info.Amostras = listAmostras.ToArray();
+            InfoReader = info;
             
             // Set through the property so an open port is reopened with the new settings.
             Config = config;
-
-            InfoReader = info;
         }
 
         public override void done() {
@@ -355,6 +354,8 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Serial {
         /// </summary>
         public void Start() {
             DisposeThread();
+            if (Status)
+                StartThread();
             // The loop stops at four attempts, so the i > 3 check inside it is never true.
             for (var i = 0; (!Status && i < 4); i++) {
                 if (i > 3)
