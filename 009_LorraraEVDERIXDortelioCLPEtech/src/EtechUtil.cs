@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 
 namespace Lorrara.EVDERIX.Dortelio.CLP.Etech
@@ -17,11 +18,11 @@ namespace Lorrara.EVDERIX.Dortelio.CLP.Etech
         private static extern bool fGravarTag(int iCodigoProcesso, string sPlaca);
 
         /// <summary>
-        /// With no CharSet given, the returned plate string is marshalled from an ANSI native
-        /// string.
+        /// The plate is copied as ANSI text from the library's own buffer, which is left to the
+        /// library.
         /// </summary>
         [DllImport("Prc1070_Dll.dll", EntryPoint = "fLerTag")]
-        private static extern string fLerTag();
+        private static extern IntPtr fLerTag();
 
         [DllImport("Prc1070_Dll.dll", EntryPoint = "fFinalizaProcesso")]
         private static extern bool fFinalizaProcesso(int iCodigoProcesso);
@@ -36,7 +37,7 @@ namespace Lorrara.EVDERIX.Dortelio.CLP.Etech
 
         public static string LerTag()
         {
-            return EtechUtil.fLerTag();
+            return Marshal.PtrToStringAnsi(EtechUtil.fLerTag());
         }
 
         public static bool FinalizarProcesso(int id)
