@@ -25,6 +25,7 @@ namespace EVDERIX.Tests
                 Assert.Equal("OK", Modules.Execute(Id, "SET_TAG", "device_id", "et1", "codigoProcesso", "42", "placa", "XYZ9K87")["result"]);
                 Assert.Equal(new[] { "XYZ9K87", "42" }, new[] { server.Placa, server.Processo });
                 Assert.Equal("XYZ9K87", Rfid.Tag(Id, "et1", "placa"));
+                Assert.Equal("Não foi possível gravar a tag.", Modules.Execute(Id, "SET_TAG", "device_id", "et1", "codigoProcesso", "43", "placa", "")?.Error);
                 Assert.Equal("OK", Modules.Execute(Id, "SET_TAG", "device_id", "et1", "codigoProcesso", "42", "finalizaProcesso", "1")["result"]);
                 Assert.Null(server.Processo);
                 Assert.Contains("FINALIZAR 42", server.Commands);
