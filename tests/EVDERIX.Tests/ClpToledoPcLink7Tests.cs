@@ -42,6 +42,9 @@ namespace EVDERIX.Tests
                 Assert.Equal("ABERTO", Execute("CancelaA", "statusCancela")["result"]);
                 Assert.Equal("OK", Execute("CancelaB", "fecharCancela")["result"]);
                 Assert.Equal("FECHADO", Execute("CancelaB", "statusCancela")["result"]);
+                board["EstadoCancelaB"] = "Subindo";
+                Assert.Equal("OK", Execute("CancelaB", "fecharCancela")["result"]);
+                Assert.Equal("Fechada", board["EstadoCancelaB"]);
 
                 Assert.Equal("OK", Execute("SemaforoExternoA", "abrirSemaforo")["result"]);
                 Assert.Equal("ABERTO", Execute("SemaforoExternoA", "statusSemaforo")["result"]);
