@@ -11,7 +11,7 @@ namespace Lorrara.EVDERIX.Clp.Capital
         {
             EVDERIXDeviceFactory<ModbusIpCapital> factory = new EVDERIXDeviceFactory<ModbusIpCapital>();
 
-            ModbusIpCapital ask = factory.getDevice(instanceController, ModbusIpCapital.ModbusInstanceName, false);
+            ModbusIpCapital modbusIpCapital = factory.getDevice(instanceController, ModbusIpCapital.ModbusInstanceName, false);
         }
     }
 }

@@ -200,8 +200,8 @@ namespace Lorrara.EVDERIX.Clp.Comm5
         // Seta uma saida na CLP
         public virtual void SetaSaida(int posicao)
         {
-            var lerCmdBytes = GetBytes(string.Format(SETA_SAIDA,posicao));
-            _s.Write(lerCmdBytes, 0, lerCmdBytes.Length);
+            var cmdBytes = GetBytes(string.Format(SETA_SAIDA,posicao));
+            _s.Write(cmdBytes, 0, cmdBytes.Length);
             // The reply line is read and discarded; a failed SET is not detected.
             _sr.ReadLine();
         }
@@ -209,8 +209,8 @@ namespace Lorrara.EVDERIX.Clp.Comm5
         // Reseta uma saida na CLP
         public virtual void ResetaSaida(int posicao)
         {
-            var lerCmdBytes = GetBytes(string.Format(RESETA_SAIDA,posicao));
-            _s.Write(lerCmdBytes, 0, lerCmdBytes.Length);
+            var cmdBytes = GetBytes(string.Format(RESETA_SAIDA,posicao));
+            _s.Write(cmdBytes, 0, cmdBytes.Length);
             // The reply line is read and discarded; a failed RESET is not detected.
             _sr.ReadLine();
         }
@@ -236,8 +236,8 @@ namespace Lorrara.EVDERIX.Clp.Comm5
             var retorno = entrada ? RETORNO_ENTRADAS : RETORNO_SAIDAS;
 
 
-            var lerCmdBytes = GetBytes(comando);
-            _s.Write(lerCmdBytes, 0, lerCmdBytes.Length);
+            var cmdBytes = GetBytes(comando);
+            _s.Write(cmdBytes, 0, cmdBytes.Length);
             // Null when the peer closes the connection; Contains then throws.
             var result = _sr.ReadLine();
 

@@ -15,11 +15,11 @@ namespace Lorrara.EVDERIX.Clp.NSEIPnet
         {
             var d = new EVDERIXDeviceFactory<ModbusNseIpnet>();
             var configId = XMLTools.extractStringParam(data, "config_id");
-            var t = d.getDevice(instanceController, configId, false);
+            var modbus = d.getDevice(instanceController, configId, false);
             var deviceId = XMLTools.extractStringParam(data, "device_id");
             var action = XMLTools.extractStringParam(data, "action");
 
-            return XMLTools.createSuccessResponse(t.execute(deviceId, action, new Dictionary<string, string>()));
+            return XMLTools.createSuccessResponse(modbus.execute(deviceId, action, new Dictionary<string, string>()));
         }
     }
 }

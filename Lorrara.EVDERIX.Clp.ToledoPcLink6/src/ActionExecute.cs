@@ -14,8 +14,8 @@ namespace Lorrara.EVDERIX.Clp.ToledoPcLink6
         public byte[] execute(IHRFDeviceController instanceController, byte[] data)
         {
             var deviceFactory = new EVDERIXDeviceFactory<ModbusPcLink6>();
-            string moduleId = XMLTools.extractStringParam(data, "config_id");
-            var device = deviceFactory.getDevice(instanceController, moduleId, false);
+            string configId = XMLTools.extractStringParam(data, "config_id");
+            var device = deviceFactory.getDevice(instanceController, configId, false);
 
             string deviceId = XMLTools.extractStringParam(data, "device_id");
             string action = XMLTools.extractStringParam(data, "action");

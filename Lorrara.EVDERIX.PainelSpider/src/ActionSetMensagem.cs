@@ -12,15 +12,15 @@ namespace Lorrara.EVDERIX.PainelSpider
 	{
 		public byte[] execute(IHRFDeviceController instanceController, byte[] data)
 		{
-			string id2 = XMLTools.extractStringParam(data, "device_id");
+			string deviceId = XMLTools.extractStringParam(data, "device_id");
 			string mensagem = XMLTools.extractStringParam(data, "mensagem");
-			if (string.IsNullOrEmpty(id2))
+			if (string.IsNullOrEmpty(deviceId))
 			{
                 return XMLTools.createErrorResponse("Dispositivo não Informado");
             }
 			if (string.IsNullOrEmpty(mensagem))
 			{
-                return XMLTools.createErrorResponse("Mensagem não Informada para o dispositivo: " + id2);
+                return XMLTools.createErrorResponse("Mensagem não Informada para o dispositivo: " + deviceId);
 			}
 			Dictionary<string, string> parametros = new Dictionary<string, string>();
 			// Opens, writes and closes the TCP connection on each call; a send failure propagates

@@ -13,18 +13,18 @@ namespace Lorrara.EVDERIX.PainelSpiderCapital
         /// </summary>
         public byte[] execute(IHRFDeviceController instanceController, byte[] data)
         {
-            string dev = XMLTools.extractStringParam(data, "device_id");
+            string deviceId = XMLTools.extractStringParam(data, "device_id");
 
             // An empty device_id or the name "LORRARA" skips both applying and saving the
             // settings.
-            if (!string.IsNullOrEmpty(dev) && !dev.Equals("LORRARA"))
+            if (!string.IsNullOrEmpty(deviceId) && !deviceId.Equals("LORRARA"))
             {
                 var factory = new EVDERIXDeviceFactory<IpReader>();
                 IpReader r = factory.getDevice(instanceController, data, true);
                 r.setConfig(data);
 
                 // Settings are saved under this module's fixed id together with the device name.
-                ConfigTools.SaveConfig(new ModuleID().getId(), dev, data);
+                ConfigTools.SaveConfig(new ModuleID().getId(), deviceId, data);
             }
 
             var param = new Dictionary<string, string>();

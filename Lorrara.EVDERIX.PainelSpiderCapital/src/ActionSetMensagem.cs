@@ -15,17 +15,17 @@ namespace Lorrara.EVDERIX.PainelSpiderCapital
         /// </summary>
         public byte[] execute(IHRFDeviceController instanceController, byte[] data)
         {
-            string dev = XMLTools.extractStringParam(data, "device_id");
+            string deviceId = XMLTools.extractStringParam(data, "device_id");
             string msg = XMLTools.extractStringParam(data, "mensagem");
 
-            if (string.IsNullOrEmpty(dev))
+            if (string.IsNullOrEmpty(deviceId))
             {
                 return XMLTools.createErrorResponse("Dispositivo não Informado");
             }
 
             if (string.IsNullOrEmpty(msg))
             {
-                return XMLTools.createErrorResponse("Mensagem não Informada para o dispositivo: " + dev);
+                return XMLTools.createErrorResponse("Mensagem não Informada para o dispositivo: " + deviceId);
             }
 
             var ret_param = new Dictionary<string, string>();

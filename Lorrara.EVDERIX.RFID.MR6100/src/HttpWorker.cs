@@ -17,7 +17,7 @@ namespace Lorrara.EVDERIX.RFID.MR6100
         /// <summary>
         /// Variável de leitura do MR6100
         /// </summary>
-        private DLL.RFID_StandardProtocol Api2 = new DLL.RFID_StandardProtocol();
+        private DLL.RFID_StandardProtocol api = new DLL.RFID_StandardProtocol();
         /// <summary>
         /// Guarda os dados de conexão TCP
         /// </summary>
@@ -67,13 +67,13 @@ namespace Lorrara.EVDERIX.RFID.MR6100
             for (int i = 0; i < pTagData.Length; i++) { pTagData[i].Data = new byte[512]; }
             // The inventory reports how many tags are buffered; the loop below drains them until
             // that count is reached.
-            if (0 == Api2.GEN2_MultiTagInventory(comSocket, ref recCount, (byte)0xff))
+            if (0 == api.GEN2_MultiTagInventory(comSocket, ref recCount, (byte)0xff))
             {
                 do
                 {
                     // A nonzero result or an empty batch ends the loop early, so a partial read
                     // still returns what was collected.
-                    if (0 == Api2.BufferM_GetTagData(comSocket, ref len, pTagData, 0xff))
+                    if (0 == api.BufferM_GetTagData(comSocket, ref len, pTagData, 0xff))
                     {
                         if (len > 0)
                         {
@@ -169,7 +169,7 @@ namespace Lorrara.EVDERIX.RFID.MR6100
                 {
                     if (DateTime.Now.Subtract(_dataConectado) > TimeSpan.FromHours(1))
                     {
-                        Api2.Socket_CloseSocket(comSocket.sockClient);
+                        api.Socket_CloseSocket(comSocket.sockClient);
                         comSocket.sockClient = null;
                     }
                     else
@@ -181,7 +181,7 @@ namespace Lorrara.EVDERIX.RFID.MR6100
 
             // hCom is set to -1 before each socket connect.
             comSocket.hCom = -1;
-            if (0 != Api2.Socket_ConnectSocket(ref comSocket.sockClient, Config.Ip, Config.Porta))
+            if (0 != api.Socket_ConnectSocket(ref comSocket.sockClient, Config.Ip, Config.Porta))
             {
                 throw new Exception("Conexão não foi bem-sucedida.");
             }

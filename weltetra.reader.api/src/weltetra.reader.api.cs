@@ -115,7 +115,7 @@ namespace weltetra.reader.api {
         private object lockReaderState = new object();
         private ReaderState readerState = ReaderState.None;
         private MonitorState monitorState = MonitorState.None;
-        private ReaderEventHandler d;
+        private ReaderEventHandler readerEvent;
         private System.Windows.Forms.Timer timer = null;
         private string timerMessage = string.Empty;
         private Stopwatch watch = new Stopwatch();
@@ -246,9 +246,9 @@ namespace weltetra.reader.api {
 
         public event ReaderEventHandler ReaderEvent {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { d += value; }
+            add { readerEvent += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { d -= value; }
+            remove { readerEvent -= value; }
         }
 
 
@@ -318,8 +318,8 @@ namespace weltetra.reader.api {
 
         private void TimerHandler(object sender, EventArgs e) {
             timer.Enabled = false;
-            if (d != null)
-                d(this, new ReaderEventArgs(ReaderEventKind.Timer, timerMessage, null));
+            if (readerEvent != null)
+                readerEvent(this, new ReaderEventArgs(ReaderEventKind.Timer, timerMessage, null));
         }
 
         public bool IsTiming {
@@ -366,8 +366,8 @@ namespace weltetra.reader.api {
             catch { }
             // Only when BeginConnect itself threw. BeginInvoke delivers Disconnected
             // asynchronously rather than inside this call.
-            if (ek != ReaderEventKind.None && d != null)
-                d.BeginInvoke(this, new ReaderEventArgs(ek, szMsg, null), null, null);
+            if (ek != ReaderEventKind.None && readerEvent != null)
+                readerEvent.BeginInvoke(this, new ReaderEventArgs(ek, szMsg, null), null, null);
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace weltetra.reader.api {
             }
             catch (SocketException se) { szMsg = se.Message; }
             catch { }
-            if (d != null) d.BeginInvoke(this, new ReaderEventArgs(ek, szMsg, null), null, null);
+            if (readerEvent != null) readerEvent.BeginInvoke(this, new ReaderEventArgs(ek, szMsg, null), null, null);
             UnSetReaderState(ReaderState.Connecting);
         }
 
@@ -431,8 +431,8 @@ namespace weltetra.reader.api {
                         watch.Reset();
                         nTotalReceive = 0;
                         UnSetReaderState(ReaderState.Monitoring);
-                        if (d != null)
-                            d(this, new ReaderEventArgs(ReaderEventKind.timeout, ReaderEventKind.timeout.ToString(), null));
+                        if (readerEvent != null)
+                            readerEvent(this, new ReaderEventArgs(ReaderEventKind.timeout, ReaderEventKind.timeout.ToString(), null));
                     }
                 }
                 try {
@@ -463,8 +463,8 @@ namespace weltetra.reader.api {
                     // Reached once Close or Dispose has closed the socket. The event carries the
                     // closeType that Close stored.
                     UnSetReaderState(ReaderState.All);
-                    if (d != null)
-                        d(this, new ReaderEventArgs(ReaderEventKind.Disconnected,
+                    if (readerEvent != null)
+                        readerEvent(this, new ReaderEventArgs(ReaderEventKind.Disconnected,
                             ReaderEventKind.Disconnected.ToString(), closeType));
                     break;
                 }
@@ -473,13 +473,13 @@ namespace weltetra.reader.api {
                     // 10035 (WSAEWOULDBLOCK) and 10036 (WSAEINPROGRESS) only mean nothing is ready
                     // yet on the non-blocking socket. Any other code ends the connection.
                     if ((se.ErrorCode != 10035) && (se.ErrorCode != 10036)) {
-                        if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.Disconnected, se.Message, closeType));
+                        if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ReaderEventKind.Disconnected, se.Message, closeType));
                         Dispose();
                         break;
                     }
                 }
                 catch {
-                    if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.Disconnected, Unknown, closeType));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ReaderEventKind.Disconnected, Unknown, closeType));
                     Dispose();
                     break;
                 }
@@ -550,18 +550,18 @@ namespace weltetra.reader.api {
         /// </summary>
         private void Analyze(byte[] packet) {
             if (packetType == PacketType.Default) {
-                if (d != null) {
+                if (readerEvent != null) {
                     // TCP replies go out whole, labeled with currentEvent, which is set when a
                     // request is queued, not when it is sent.
                     if (connectType == ConnectType.Tcp)
-                        d(this, new ReaderEventArgs(currentEvent, string.Empty, rcvBuf, nTotalReceive));
+                        readerEvent(this, new ReaderEventArgs(currentEvent, string.Empty, rcvBuf, nTotalReceive));
                     else {
                         // Serial replies are reported from the first '>' on. A frame with no '>',
                         // or with a space or CR two bytes after it, raises nothing.
                         int i = 0;
                         for (; i < nTotalReceive; i++) if (rcvBuf[i] == '>') break;
                         if (i < nTotalReceive) if (rcvBuf[i + 2] != ' ') if (rcvBuf[i + 2] != '\r')
-                                        d(this, new ReaderEventArgs(currentEvent, string.Empty, rcvBuf, i, nTotalReceive));
+                                        readerEvent(this, new ReaderEventArgs(currentEvent, string.Empty, rcvBuf, i, nTotalReceive));
                     }
                 }
             }
@@ -579,7 +579,7 @@ namespace weltetra.reader.api {
                     // restarts to wait for more. The next frame only moves the state to Report.
                     // Each Report frame is then a stop (54 bytes) or a resume (any other length).
                     if (monitorState == MonitorState.Monitor) {
-                        d(this, new ReaderEventArgs(ReaderEventKind.TagCounts, string.Empty, rcvBuf, nTotalReceive));
+                        readerEvent(this, new ReaderEventArgs(ReaderEventKind.TagCounts, string.Empty, rcvBuf, nTotalReceive));
                         monitorState = MonitorState.Start;
                         watch.Start();
                     }
@@ -592,7 +592,7 @@ namespace weltetra.reader.api {
                         bool resume = (nTotalReceive != 54);
                         if (resume) UnSetReaderState(ReaderState.Monitoring);
                         ReaderEventKind ek = (resume) ? ReaderEventKind.MonitoringResume : ReaderEventKind.MonitoringStop;
-                        d(this, new ReaderEventArgs(ek, rcvBuf, nTotalReceive));
+                        readerEvent(this, new ReaderEventArgs(ek, rcvBuf, nTotalReceive));
                     }
                 }
                 else {
@@ -1239,7 +1239,7 @@ namespace weltetra.reader.api {
                 if (!sent) ftpFile.Close();
             }
             if (ek != ReaderEventKind.None)
-                if (d != null) d(this, new ReaderEventArgs(ek, string.Empty, null));
+                if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ek, string.Empty, null));
         }
 
         /// <summary>
@@ -1280,7 +1280,7 @@ namespace weltetra.reader.api {
                         if (!sent) ftpFile.Close();
                     }
                     if (ek != ReaderEventKind.None)
-                        if (d != null) d(this, new ReaderEventArgs(ek, string.Empty, null));
+                        if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ek, string.Empty, null));
                     break;
 
                 case FtpCommandType.ready:
@@ -1314,7 +1314,7 @@ namespace weltetra.reader.api {
                     else {
                         ftpFile.Close();
                     }
-                    if (d != null) d(this, new ReaderEventArgs(ek, szMsg, null));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ek, szMsg, null));
                     break;
 
                 case FtpCommandType.block:
@@ -1337,17 +1337,17 @@ namespace weltetra.reader.api {
                     else {
                         ftpFile.Close();
                     }
-                    if (d != null) d(this, new ReaderEventArgs(ek, string.Empty, null));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ek, string.Empty, null));
                     break;
 
                 case FtpCommandType.error:
                     ftpFile.Close();
-                    if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.FtpFileError, string.Empty, null));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ReaderEventKind.FtpFileError, string.Empty, null));
                     break;
 
                 case FtpCommandType.eof:
                     ftpFile.Close();
-                    if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.FtpEof, string.Empty, null));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ReaderEventKind.FtpEof, string.Empty, null));
                     break;
             }
         }
@@ -1376,7 +1376,7 @@ namespace weltetra.reader.api {
             catch (InvalidOperationException ioe) { szMsg = ioe.Message; }
             catch (IOException ioe) { szMsg = ioe.Message; }
             catch (UnauthorizedAccessException uae) { szMsg = uae.Message; }
-            if (d != null) d(this, new ReaderEventArgs(ek, szMsg, null));
+            if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ek, szMsg, null));
             return (connected);
         }
 
@@ -1392,8 +1392,8 @@ namespace weltetra.reader.api {
                     if (watch.ElapsedMilliseconds > M_TIMEOUT) {
                         watch.Reset();
                         nTotalReceive = 0;
-                        if (d != null)
-                            d(this, new ReaderEventArgs(ReaderEventKind.timeout, ReaderEventKind.timeout.ToString(), null));
+                        if (readerEvent != null)
+                            readerEvent(this, new ReaderEventArgs(ReaderEventKind.timeout, ReaderEventKind.timeout.ToString(), null));
                     }
                 }
                 try {
@@ -1412,17 +1412,17 @@ namespace weltetra.reader.api {
                 }
                 catch (IOException ioe) {
                     UnSetReaderState(ReaderState.All);
-                    if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ioe.Message, closeType));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ioe.Message, closeType));
                     break;
                 }
                 catch (ObjectDisposedException ode) {
                     UnSetReaderState(ReaderState.All);
-                    if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ode.Message, closeType));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ode.Message, closeType));
                     break;
                 }
                 catch (InvalidOperationException ioe) {
                     UnSetReaderState(ReaderState.All);
-                    if (d != null) d(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ioe.Message, closeType));
+                    if (readerEvent != null) readerEvent(this, new ReaderEventArgs(ReaderEventKind.Disconnected, ioe.Message, closeType));
                     break;
                 }
                 bool bResponseRequired;
