@@ -191,8 +191,7 @@ namespace Lorrara.EVDERIX.Camera.GenericIP
         {
             using (Bitmap bmpImage = new Bitmap(img))
             {
-                Bitmap bmpCrop = bmpImage.Clone(cropArea, bmpImage.PixelFormat);
-                return bmpCrop;
+                return bmpImage.Clone(cropArea, bmpImage.PixelFormat);
             }
         }
     }

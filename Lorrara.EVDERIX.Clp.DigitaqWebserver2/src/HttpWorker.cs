@@ -222,8 +222,7 @@ namespace Lorrara.EVDERIX.Clp.DigitaqWebserver2
                 // Every successful request, including status reads, waits one second before the
                 // body is read; an open call that checks status first takes at least two seconds.
                 Thread.Sleep(1000);
-                var r = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                return r;
+                return response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
             }
             else
             {

@@ -223,9 +223,7 @@ namespace Lorrara.EVDERIX.Clp.Dorlevo.Comm5
                 throw new Exception("Comando não encontrado para o dispositivo " + deviceId + ": " + action);
             }
 
-            var result = (IDictionary<string, string>)method.Invoke(dev, param);
-
-            return result;
+            return (IDictionary<string, string>)method.Invoke(dev, param);
         }
 
         private static bool IsComando(MethodInfo method)

@@ -27,8 +27,7 @@ namespace Lorrara.EVDERIX.RFID.MR6100
             parameters["nome"] = id.getNome();
             parameters["deviceType"] = id.getDeviceType();
 
-            byte[] retorno = XMLTools.createSuccessResponse(parameters, null);           
-            return retorno;
+            return XMLTools.createSuccessResponse(parameters, null);
         }
         #endregion
     }

@@ -25,9 +25,7 @@ namespace Lorrara.EVDERIX.RFID.MR6100
             device.GetPropriedades(parameters);
             // Keys with a null value, such as "leitura" and "timeout", are passed to the response
             // builder as they are.
-            byte[] retorno = XMLTools.createSuccessResponse(parameters, null);
-
-            return retorno;
+            return XMLTools.createSuccessResponse(parameters, null);
         }
         #endregion
     }

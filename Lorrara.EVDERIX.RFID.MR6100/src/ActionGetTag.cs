@@ -25,9 +25,7 @@ namespace Lorrara.EVDERIX.RFID.MR6100
             // GetTag connects to the reader if needed and adds the key "placa_cavalo", whose value
             // is empty when no tag was read.
             device.GetTag(parameters);
-            byte[] retorno = XMLTools.createSuccessResponse(parameters, null);
-
-            return retorno;
+            return XMLTools.createSuccessResponse(parameters, null);
         }
         #endregion
     }

@@ -24,9 +24,7 @@ namespace Lorrara.EVDERIX.RFID.MR6100
             IDictionary<string, string> parameters = new Dictionary<string, string>();
             // Success is reported even though no tag is written to the reader.
             device.SetTag(parameters);
-            byte[] retorno = XMLTools.createSuccessResponse(parameters, null);
-
-            return retorno;
+            return XMLTools.createSuccessResponse(parameters, null);
         }
         #endregion
     }

@@ -25,9 +25,7 @@ namespace Lorrara.EVDERIX
 
         public virtual byte[] getConfig()
         {
-            var retorno = new byte[] { };
-
-            return retorno;
+            return new byte[] { };
         }
 
         public virtual void setConfig(byte[] data)

@@ -358,9 +358,7 @@ namespace Lorrara.EVDERIX
         {
             var hash = UsuarioWebService.CalculateMD5Hash(password);
 
-            var dataChanged = XMLTools.UpdateStringParam(data, "senha", hash);
-
-            return dataChanged;
+            return XMLTools.UpdateStringParam(data, "senha", hash);
         }
 
     }

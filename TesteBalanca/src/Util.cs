@@ -398,8 +398,7 @@ namespace TesteBalanca
         public static Byte[] StringToUTF8ByteArray(String pXmlString)
         {
             UTF8Encoding encoding = new UTF8Encoding();
-            Byte[] byteArray = encoding.GetBytes(pXmlString);
-            return byteArray;
+            return encoding.GetBytes(pXmlString);
         }
 
         public static String UTF8ByteArrayToString(Byte[] doc)

@@ -1182,8 +1182,7 @@ namespace weltetra.reader.api {
             i = decoder.GetCharCount(buffer, 0, buffer.Length);
             char[] chars = new char[i];
             i = decoder.GetChars(buffer, 0, buffer.Length, chars, 0);
-            string text = new string(chars);
-            return (text);
+            return new string(chars);
         }
 
         /// <summary>

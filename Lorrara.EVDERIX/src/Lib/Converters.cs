@@ -34,9 +34,7 @@ namespace Lorrara.EVDERIX.Lib
         /// </summary>
         public static string StringToHex(string _pesoHex, string pesoString)
         {
-            var x = pesoString.ToString();
-
-            foreach (var letra in x)
+            foreach (var letra in pesoString)
             {
                 _pesoHex = _pesoHex + Convert.ToInt32(letra).ToString("x") + " ";
             }
