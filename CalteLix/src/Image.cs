@@ -51,9 +51,9 @@ namespace CalteLix {
 
             // Staging through a managed array copies unmanaged to unmanaged; for a 100-byte line
             // width and 50 rows this moves 5000 bytes.
-            byte[] pData = new byte[(int)pImage.LineWidth * pImage.Height];
-            System.Runtime.InteropServices.Marshal.Copy(pImage.Data, pData, 0, (int)pImage.LineWidth * (int)pImage.Height);
-            System.Runtime.InteropServices.Marshal.Copy(pData, 0, m_LibImage.Data, (int)pImage.LineWidth * (int)pImage.Height);
+            byte[] pData = new byte[pImage.LineWidth * pImage.Height];
+            System.Runtime.InteropServices.Marshal.Copy(pImage.Data, pData, 0, pImage.LineWidth * pImage.Height);
+            System.Runtime.InteropServices.Marshal.Copy(pData, 0, m_LibImage.Data, pImage.LineWidth * pImage.Height);
 
             m_LibImage.Width     = pImage.Width;
             m_LibImage.Height    = pImage.Height;

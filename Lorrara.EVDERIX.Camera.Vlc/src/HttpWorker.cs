@@ -98,7 +98,7 @@ namespace Lorrara.EVDERIX.Camera.Vlc
                             if (vlcControl.IsPlaying)
                             {
                                 // A width or height of zero or less falls back to 360x240.
-                                vlcControl.TakeSnapshot(_filePatch, (uint)uint.Parse((Config.Largura > 0 ? Config.Largura : 360).ToString()), (uint)uint.Parse((Config.Altura > 0 ? Config.Altura : 240).ToString()));
+                                vlcControl.TakeSnapshot(_filePatch, uint.Parse((Config.Largura > 0 ? Config.Largura : 360).ToString()), uint.Parse((Config.Altura > 0 ? Config.Altura : 240).ToString()));
                             }
                             Thread.Sleep(250);
                             if (isCaptured)

@@ -23,7 +23,7 @@ namespace Lorrara.EVDERIX.Dortelio.CLP.Etech
             // exist.
             wtc.GetTag(resultDictionary);
 
-            return XMLTools.createSuccessResponse((IDictionary<string,string>)resultDictionary, null);
+            return XMLTools.createSuccessResponse(resultDictionary, null);
         }
     }
 }

@@ -380,7 +380,7 @@ namespace Lorrara.EVDERIX.MedidorAmostra.Ip
             {
                 try
                 {
-                    if (socket.Poll((int)timeout, SelectMode.SelectRead))
+                    if (socket.Poll(timeout, SelectMode.SelectRead))
                     {
                         received += socket.Receive(buffer, offset + received, size - received, SocketFlags.None);                        
                         // Returns on the first nonempty text.
