@@ -486,7 +486,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 				while (tentativa <= 2)
 				{
 					WriteLine(STATUS);
-					Thread.Sleep(350);//sleep básico pós escrita
+					Thread.Sleep(Capital.TEMPO_SLEEP);//sleep básico pós escrita
 					status = ReadLine();
 					// On the first pass the previous reply may be empty, so the comparison is
 					// skipped and the try counts anyway.
@@ -537,7 +537,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 				while (tentativa <= 2)
 				{
 					WriteLine(STATUS_ENTRADA);
-					Thread.Sleep(350);//sleep básico pós escrita
+					Thread.Sleep(Capital.TEMPO_SLEEP);//sleep básico pós escrita
 					status = ReadLine();
 					if (!string.IsNullOrEmpty(_lastReadEntrada))
 					{
@@ -568,7 +568,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 		{
 			// Character at posicao is "1" for set; any other character counts as not set. Example:
 			// status "0011000" with posicao 2 returns true.
-			return status.Substring(posicao, 1).Equals("1");
+			return status.Substring(posicao, 1).Equals(ABERTO);
 		}
 
 		/// <summary>
