@@ -8,7 +8,7 @@ namespace TesteBalanca
     static class Program
     {
         /// <summary>
-        /// Opens the settings form of the 008 Jornal Indoor module, at the address of the app.config's client
+        /// Opens the settings form of the Jornal Indoor module, at the address of the app.config's client
         /// endpoint.
         /// </summary>
         [STAThread]

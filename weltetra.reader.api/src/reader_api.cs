@@ -152,7 +152,7 @@ namespace weltetra.reader.api
 	{
 		ISO18000_6B=0,
         ISO18000_6C_GEN2,
-        // 055 reads only UHF tags: the one tag type its reader inventories over this protocol.
+        // This API reads only UHF tags: the one tag type its reader inventories over this protocol.
         ISO_15693 = ISO18000_6C_GEN2
 	}
 
