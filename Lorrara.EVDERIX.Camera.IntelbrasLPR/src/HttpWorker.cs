@@ -28,7 +28,6 @@ namespace Lorrara.EVDERIX.Camera.IntelbrasLPR
             // Reset before triggering so a flag left over from an earlier capture cannot end the
             // wait early.
             isCapturaExecutada = false;
-            eventInfoCaptura = null;
             CapturaImagem();
 
             for (int i = 0; i < 20; i++)
@@ -40,8 +39,8 @@ namespace Lorrara.EVDERIX.Camera.IntelbrasLPR
                 }
             }
 
-            // This is cleared before triggering, so after a timeout it holds no previous capture's
-            // buffer.
+            // CapturaImagem clears this before triggering, so after a timeout it holds no previous
+            // capture's buffer.
             if (eventInfoCaptura != null && eventInfoCaptura.Buffer != null)
             {
                 using (MemoryStream ms = new MemoryStream(eventInfoCaptura.Buffer))

@@ -37,7 +37,7 @@ namespace Lorrara.EVDERIX.OCR.IntelbrasLPR
                 }
             }
 
-            if (isCapturaExecutada && this.eventInfoCaptura != null && !String.IsNullOrEmpty(this.eventInfoCaptura.PlateNumber))
+            if (this.eventInfoCaptura != null && !String.IsNullOrEmpty(this.eventInfoCaptura.PlateNumber))
             {
                 parameters.Add("placa", this.eventInfoCaptura.PlateNumber);
             }

@@ -837,6 +837,8 @@ namespace Lorrara.EVDERIX.OCR.IntelbrasLPRBase
 
         public void CapturaImagem()
         {
+            // A capture that times out must not report the previous capture's event.
+            eventInfoCaptura = null;
             // The struct is marshalled to unmanaged memory because ControlDevice takes an untyped
             // pointer for MANUAL_SNAP.
             NET_MANUAL_SNAP_PARAMETER stuSnap = new NET_MANUAL_SNAP_PARAMETER();
