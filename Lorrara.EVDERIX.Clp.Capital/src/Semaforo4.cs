@@ -16,7 +16,7 @@ namespace Lorrara.EVDERIX.Clp.Capital
         /// <summary>
         /// Reply line that means green; any other reply is reported as closed.
         /// </summary>
-        public const string STATUS_ABERTO = "#ERL039";
+        public const string STATUS_ABERTO = "#ERL036";
 
         #region Methods of IHRFDevice
 

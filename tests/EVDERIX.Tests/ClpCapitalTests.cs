@@ -26,12 +26,12 @@ namespace EVDERIX.Tests
                 Clp.Steps(Id, "cap1", "Cancela1 abrirCancela OK", "Cancela2 abrirCancela OK", "Cancela3 abrirCancela OK", "CancelaLateral abrirCancela OK",
                     "CancelaLateral statusCancela ABERTO", "Cancela1 fecharCancela OK", "CancelaLateral statusCancela FECHADO",
                     "Semaforo_2 abrirSemaforo OK", "Semaforo_2 statusSemaforo ABERTO", "Semaforo_1 statusSemaforo FECHADO",
-                    "Semaforo_3 abrirSemaforo OK", "Semaforo_3 statusSemaforo ABERTO", "Reset2 reset OK", "Semaforo_3 statusSemaforo FECHADO",
+                    "Semaforo_3 abrirSemaforo OK", "Semaforo_3 statusSemaforo ABERTO", "Semaforo_4 abrirSemaforo OK", "Semaforo_4 statusSemaforo ABERTO", "Reset2 reset OK", "Semaforo_3 statusSemaforo FECHADO",
                     "Sensor_1 statusSensor PRESENTE", "Sensor_2 statusSensor AUSENTE");
                 clp.Inputs = 0;
                 Clp.Steps(Id, "cap1", "Sensor_2 statusSensor PRESENTE");
 
-                Assert.Equal(new[] { 0x11, 0x28, 0x39, 0x41, 0x00, 0x12, 0x28, 0x00 }, clp.Sets);
+                Assert.Equal(new[] { 0x11, 0x28, 0x39, 0x41, 0x00, 0x12, 0x28, 0x24, 0x00 }, clp.Sets);
             }
         }
 
