@@ -29,11 +29,10 @@ namespace Lorrara.EVDERIX.Clp.Comm5
         /// </summary>
         private StatusCancela GetStatusCancela()
         {
-            var posicaoSensorAberta = GetPosicaoParametro(TipoPosicao.CANCELA_ABERTA);
+            var posicaoSensorAberta = GetPosicaoParametro(TipoPosicao.CANCELA_ABERTA) > -1 ? GetPosicaoParametro(TipoPosicao.CANCELA_ABERTA) : GetPosicaoLeituraAberta();
             var posicaoSensorFechada = GetPosicaoParametro(TipoPosicao.CANCELA_FECHADA);
 
-            // With no configured open-sensor position the barrier is always reported FECHADO; the
-            // fixed positions are not read here.
+            // With no configured open-sensor position the fixed open input is read.
             if (posicaoSensorAberta > -1)
             {
                 if (ModbusIp.LeituraEntrada(posicaoSensorAberta))

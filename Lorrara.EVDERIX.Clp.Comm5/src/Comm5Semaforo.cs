@@ -28,11 +28,11 @@ namespace Lorrara.EVDERIX.Clp.Comm5
             {
                 ModbusIp.BusConnect();
 
-                var posicaoVerde = GetPosicaoParametro(TipoPosicao.SEMAFORO_VERDE);
+                var posicaoVerde = GetPosicaoParametro(TipoPosicao.SEMAFORO_VERDE) > -1 ? GetPosicaoParametro(TipoPosicao.SEMAFORO_VERDE) : GetPosicaoVerde();
                 var posicaoVermelho = GetPosicaoParametro(TipoPosicao.SEMAFORO_VERMELHO);
 
-                // With no configured green position the light is always reported FECHADO; the
-                // fixed outputs are not read.
+                // With no configured green position the fixed green output is read, as Abrir and
+                // Fechar switch it.
                 if (posicaoVerde > -1)
                 {
                     if (ModbusIp.LeituraSaida(posicaoVerde))

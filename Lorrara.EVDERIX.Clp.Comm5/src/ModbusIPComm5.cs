@@ -136,8 +136,8 @@ namespace Lorrara.EVDERIX.Clp.Comm5
         }
 
         /// <summary>
-        /// Waits up to 50 × 100 ms = 5 s while another call holds the link open. The open link is
-        /// reused after that time even if it is still busy.
+        /// Waits up to 50 × 100 ms = 5 s while the link is open, which execute's lock leaves only
+        /// to a nested call of the same command; the open link is then reused.
         /// </summary>
         public virtual void BusConnect()
         {
@@ -290,8 +290,12 @@ namespace Lorrara.EVDERIX.Clp.Comm5
             {
                 throw new Exception("Comando não encontrado: " + action);
             }
-            var result = method.Invoke(instance, methodParams);
-            return (IDictionary<string, string>)result;
+            // One command at a time: all devices of this controller share its link.
+            lock (this)
+            {
+                var result = method.Invoke(instance, methodParams);
+                return (IDictionary<string, string>)result;
+            }
         }
 
         /// <summary>

@@ -36,13 +36,13 @@ namespace Lorrara.EVDERIX.Clp.Comm5
             var cancela = new Cancela();
             var cancela2 = new Cancela2();
             cancela.SetModbus(this.ModbusIp);
-            // Each Fechar may wait up to about 600 s on its crush sensor. Its result is ignored,
-            // so the command always reports "OK".
-            cancela.Fechar();
+            // Each Fechar may wait up to about 600 s on its crush sensor. The first result that
+            // is not "OK" is reported.
+            var fechou = cancela.Fechar();
             Thread.Sleep(TEMPO_SLEEP);
             cancela2.SetModbus(this.ModbusIp);
-            cancela2.Fechar();
-            parms.Add("result", "OK");
+            var fechou2 = cancela2.Fechar();
+            parms.Add("result", fechou["result"] != "OK" ? fechou["result"] : fechou2["result"]);
             return parms;
         }
     }

@@ -223,7 +223,11 @@ namespace Lorrara.EVDERIX.Clp.Dorlevo.Comm5
                 throw new Exception("Comando não encontrado para o dispositivo " + deviceId + ": " + action);
             }
 
-            return (IDictionary<string, string>)method.Invoke(dev, param);
+            // One command at a time: all devices of this controller share its link.
+            lock (this)
+            {
+                return (IDictionary<string, string>)method.Invoke(dev, param);
+            }
         }
 
         private static bool IsComando(MethodInfo method)

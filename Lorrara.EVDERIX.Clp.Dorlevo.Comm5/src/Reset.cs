@@ -22,11 +22,10 @@ namespace Lorrara.EVDERIX.Clp.Dorlevo.Comm5
         {
             var resposta = new Dictionary<string, string>();
             // A fresh Cancela bound to the same gateway is used, so reset runs the same
-            // close-with-crush-wait logic and always returns OK even if the barrier stays open.
+            // close-with-crush-wait logic and reports its result.
             var cancela = new Cancela();
             cancela.SetModbus(this.ModbusIp);
-            cancela.Fechar();
-            resposta.Add("result", "OK");
+            resposta.Add("result", cancela.Fechar()["result"]);
             return resposta;
         }
     }

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using Devices;
 using EVDERIX.Tests.Support;
@@ -37,7 +38,23 @@ namespace EVDERIX.Tests
                 Clp.Steps(Id, "c5a", "Cancela1 fecharCancela OK", "Cancela1 abrirCancela OK", "Reset1 reset OK",
                     "Semaforo1 abrirSemaforo OK", "Semaforo1 statusSemaforo ABERTO", "Semaforo1 fecharSemaforo OK", "Sensor1 statusSensor PRESENTE");
                 Assert.False(board.Input(16));
-                Assert.Equal(new[] { "SET 1", "RESET 1", "SET 1", "RESET 1", "SET 1", "RESET 1", "SET 1", "RESET 1", "RESET 6", "SET 2", "RESET 2", "SET 6" }, board.Commands);
+
+                // Unconfigured devices use their fixed positions: Semaforo2 green is output 5, Cancela2 (output 4) reads open on input 8.
+                Clp.Steps(Id, "c5a", "Semaforo2 abrirSemaforo OK", "Semaforo2 statusSemaforo ABERTO");
+                board.Gates[4] = new[] { 8, 7 };
+                board.SetInput(8, true);
+                Clp.Steps(Id, "c5a", "Cancela2 fecharCancela OK");
+                Assert.False(board.Input(8));
+
+                // A command that comes while another waits on the crush input waits for it instead of using its link.
+                board.SetInput(13, false);
+                Clp.Steps(Id, "c5a", "Cancela1 abrirCancela OK");
+                var light = Task.Run(() => { Thread.Sleep(500); return Clp.Execute(Id, "c5a", "Semaforo1", "abrirSemaforo")["result"]; });
+                new Thread(() => { Thread.Sleep(8000); board.SetInput(13, true); }).Start();
+                Clp.Steps(Id, "c5a", "Cancela1 fecharCancela OK");
+                Assert.Equal("OK", light.Result);
+                Assert.Equal(new[] { "SET 1", "RESET 1", "SET 1", "RESET 1", "SET 1", "RESET 1", "SET 1", "RESET 1", "RESET 6", "SET 2", "RESET 2", "SET 6",
+                    "RESET 3", "SET 5", "SET 4", "RESET 4", "SET 1", "RESET 1", "SET 1", "RESET 1", "RESET 6", "SET 2" }, board.Commands);
 
                 Assert.Contains("Comando não encontrado", Clp.Execute(Id, "c5a", "Cancela1", "GetStatus").Error);
                 Assert.NotNull(Clp.Execute(Id, "c5a", "Cancela9", "abrirCancela").Error);

@@ -1,5 +1,6 @@
 using Devices;
 using EVDERIX.Tests.Support;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace EVDERIX.Tests
@@ -29,6 +30,11 @@ namespace EVDERIX.Tests
                 Assert.False(board.Input(2));
                 Assert.Equal(new[] { "SET 2", "RESET 2", "SET 1", "RESET 1", "SET 2", "RESET 2", "SET 1", "RESET 1" }, board.Commands);
                 Assert.Contains("Comando não encontrado", Clp.Execute(Id, "dor1", "Cancela", "Abrir").Error);
+
+                // Callers at once take the board's one link in turn.
+                var results = new string[8];
+                Parallel.For(0, results.Length, i => results[i] = Clp.Execute(Id, "dor1", i % 2 == 0 ? "Sensor" : "Cancela", i % 2 == 0 ? "statusSensor" : "statusCancela")["result"]);
+                Assert.Equal(new[] { "PRESENTE", "FECHADO", "PRESENTE", "FECHADO", "PRESENTE", "FECHADO", "PRESENTE", "FECHADO" }, results);
             }
         }
     }
