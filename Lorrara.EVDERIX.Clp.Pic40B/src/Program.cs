@@ -489,8 +489,9 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 					Thread.Sleep(Capital.TEMPO_SLEEP);//sleep básico pós escrita
 					status = ReadLine();
 					// On the first pass the previous reply may be empty, so the comparison is
-					// skipped and the try counts anyway.
-					if (!string.IsNullOrEmpty(_lastRead))
+					// skipped and the try counts anyway. No reply within the pause (null) is not a
+					// try: it is neither compared nor cached, and the loop asks again.
+					if (status != null && !string.IsNullOrEmpty(_lastRead))
 					{
 						//reinicia o contador de tentativas caso seja róbusta o suficiente para sobrepor a leitura anterior
 						//assim depois vai poder testar novamente as leituras sucessivas N vezes
@@ -500,11 +501,14 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 						}
 					}
 
-					// The raw reply is cached even if it is null, and _lastDate is stamped, so the
-					// next call within 1000 ms trusts it.
-					_lastRead = status;
-					_lastDate = DateTime.Now;
-					tentativa++;
+					// The reply is cached and _lastDate is stamped, so the next call within 1000 ms
+					// trusts it.
+					if (status != null)
+					{
+						_lastRead = status;
+						_lastDate = DateTime.Now;
+						tentativa++;
+					}
 
 					// The time limit is checked only after a full write, wait and read cycle, so
 					// the real wait can go past 20000 ms by one cycle, about 350 ms plus the read
@@ -539,7 +543,7 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 					WriteLine(STATUS_ENTRADA);
 					Thread.Sleep(Capital.TEMPO_SLEEP);//sleep básico pós escrita
 					status = ReadLine();
-					if (!string.IsNullOrEmpty(_lastReadEntrada))
+					if (status != null && !string.IsNullOrEmpty(_lastReadEntrada))
 					{
 						//reinicia o contador de tentativas caso seja róbusta o suficiente para sobrepor a leitura anterior
 						//assim depois vai poder testar novamente as leituras sucessivas N vezes
@@ -549,9 +553,12 @@ namespace Lorrara.EVDERIX.Clp.Pic40B
 						}
 					}
 
-					_lastReadEntrada = status;
-					_lastDateEntrada = DateTime.Now;
-					tentativa++;
+					if (status != null)
+					{
+						_lastReadEntrada = status;
+						_lastDateEntrada = DateTime.Now;
+						tentativa++;
+					}
 
 					if (DateTime.Now.Subtract(inicio).TotalMilliseconds > TOTAL_MILISEGUNDOS_TIMEOUT)
 					{

@@ -1,5 +1,6 @@
 using Devices;
 using EVDERIX.Tests.Support;
+using System.Threading;
 using Xunit;
 
 namespace EVDERIX.Tests
@@ -34,6 +35,11 @@ namespace EVDERIX.Tests
                 Clp.SetConfig(Id, "pic1", other.Port);
                 Assert.Equal("AUSENTE", Clp.Execute(Id, "pic1", "Sensor_2", "statusSensor")["result"]);
                 Assert.Contains("Abrir", Clp.Execute(Id, "pic1", "Cancela1", "Abrir").Error);
+
+                // A reply later than the 350 ms pause is asked for again once the cached one is old.
+                other.ReplyDelay = 500;
+                Thread.Sleep(1100);
+                Assert.Equal("AUSENTE", Clp.Execute(Id, "pic1", "Sensor_2", "statusSensor")["result"]);
             }
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in: the PIC40-B CLP as 027 ClpPic40B talks to it (raw TCP, commands end in 'a', no line ends). SM<n><s>a
 // switches output n (1..6) and gets no answer; SLa answers "SL" + outputs 1..6, SEa answers "SE" + inputs 1..8,
-// each '1' (on) or '0'. The inputs are given at start.
+// each '1' (on) or '0'. The inputs are given at start; ReplyDelay makes it answer late.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +16,9 @@ namespace Devices
 
         /// <summary>SM commands received, in order.</summary>
         public readonly List<string> Commands = new List<string>();
+
+        /// <summary>Milliseconds before each answer.</summary>
+        public int ReplyDelay;
 
         /// <summary>inputs: '1'/'0' per input 1..8.</summary>
         public Pic40Clp(int port, string inputs) : base(port)
@@ -55,6 +58,7 @@ namespace Devices
                 }
                 if (reply != null)
                 {
+                    System.Threading.Thread.Sleep(ReplyDelay);
                     var bytes = Encoding.ASCII.GetBytes(reply);
                     stream.Write(bytes, 0, bytes.Length);
                 }
