@@ -224,11 +224,11 @@ namespace Lorrara.EVDERIX.PainelAlmitec.SecDSDT
                 try
                 {
 
-                    this._udpClient.Send(this.COMMAND_LIMPA_INICIALIZA, this.COMMAND_LIMPA_INICIALIZA.Length);
-
-                    // The receiving socket is opened only after the send and closed right after
-                    // each reply, so it exists only while waiting.
+                    // The receiving socket is opened before the send, so a quick reply finds it,
+                    // and closed right after each reply.
                     BusUdpServerConnect();
+
+                    this._udpClient.Send(this.COMMAND_LIMPA_INICIALIZA, this.COMMAND_LIMPA_INICIALIZA.Length);
 
                     // Blocks up to TIMEOUT_READ_UDP (8 s); a timeout raises SocketException, which
                     // the finally block cleans up.
@@ -267,9 +267,9 @@ namespace Lorrara.EVDERIX.PainelAlmitec.SecDSDT
                         try
                         {
                             i++;
-                            this._udpClient.Send(enviaMensagem, enviaMensagem.Length);
-
                             BusUdpServerConnect();
+
+                            this._udpClient.Send(enviaMensagem, enviaMensagem.Length);
 
                             resp = this._udpServer.Receive(ref this._ipEndPoint);
 

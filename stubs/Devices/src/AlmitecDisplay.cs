@@ -62,8 +62,6 @@ namespace Devices
                 }
                 else
                     reply = new byte[] { 0x55, 0xAA, data.Length > 2 ? data[2] : (byte)0, 0x01 };
-                // The module opens its listening socket only after sending.
-                Thread.Sleep(300);
                 udp.Send(reply, reply.Length, new IPEndPoint(from.Address, Port));
             }
         }
