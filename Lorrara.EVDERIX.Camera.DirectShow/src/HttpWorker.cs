@@ -36,29 +36,32 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
                                             VIDEOHEIGHT,
                                             VIDEOBITSPERPIXEL,
                                             preview);
+            Bitmap bitmap = null;
 
-            // memoryBuffer was just set to zero, so this block never runs.
-            if (memoryBuffer != IntPtr.Zero)
-            {
-                Marshal.FreeCoTaskMem(memoryBuffer);
-                memoryBuffer = IntPtr.Zero;
-            }
-            memoryBuffer = capture.Click();
-            // The Bitmap wraps the unmanaged buffer without copying, so the buffer must stay alive
-            // until Save returns.
-            Bitmap bitmap = new Bitmap(capture.Width,
-                                        capture.Height,
-                                        capture.Stride,
-                                        PixelFormat.Format24bppRgb,
-                                        memoryBuffer);
-
-
-            // Rotating by 180 degrees and flipping on X leaves a vertical flip, which turns the
-            // bottom-up frame upright.
-            bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
-
+            // From here on the finally block releases the camera, even when the click or the
+            // bitmap throws.
             try
             {
+                // memoryBuffer was just set to zero, so this block never runs.
+                if (memoryBuffer != IntPtr.Zero)
+                {
+                    Marshal.FreeCoTaskMem(memoryBuffer);
+                    memoryBuffer = IntPtr.Zero;
+                }
+                memoryBuffer = capture.Click();
+                // The Bitmap wraps the unmanaged buffer without copying, so the buffer must stay alive
+                // until Save returns.
+                bitmap = new Bitmap(capture.Width,
+                                            capture.Height,
+                                            capture.Stride,
+                                            PixelFormat.Format24bppRgb,
+                                            memoryBuffer);
+
+
+                // Rotating by 180 degrees and flipping on X leaves a vertical flip, which turns the
+                // bottom-up frame upright.
+                bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
+
                 using (MemoryStream stream = new MemoryStream())
                 {
                     // JPEG quality 70 on the 0-100 scale.
@@ -79,7 +82,10 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
                 // freed.
                 try
                 {
-                    bitmap.Dispose();
+                    if (bitmap != null)
+                    {
+                        bitmap.Dispose();
+                    }
                     capture.Dispose();
                 }
                 catch { }

@@ -42,6 +42,15 @@ namespace EVDERIX.Tests
             Assert.Equal(new[] { 320, 240 }, new[] { image.Width, image.Height });
             Assert.True(CameraImages.IsRed(image, 0.5, 0.25) && CameraImages.IsBlue(image, 0.5, 0.75));
 
+            // A camera that gives no frame fails the capture and is still released for the next one.
+            var broken = Path.Combine(Modules.WorkDir, "dshow3.png");
+            File.WriteAllText(broken, "no frame");
+            Environment.SetEnvironmentVariable("DSHOW_CAMERA3", broken);
+            Modules.Execute(Id, "SET_CONFIG", "device_id", "webcam", "ip", "3");
+            Assert.NotNull(Modules.Execute(Id, "CAPTURAR_IMAGEM", "device_id", "webcam").Error);
+            File.Copy(picture, broken, true);
+            Assert.True(Modules.Execute(Id, "CAPTURAR_IMAGEM", "device_id", "webcam").Success);
+
             Modules.Execute(Id, "SET_CONFIG", "device_id", "webcam", "ip", "2");
             var reply = Modules.Execute(Id, "CAPTURAR_IMAGEM", "device_id", "webcam");
             Assert.Equal("No video capture device 2", reply.Error);

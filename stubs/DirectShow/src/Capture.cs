@@ -1,5 +1,6 @@
 // Stand-in for DirectShow's still-capture class Capture (a local webcam): camera N is the image file that the
 // environment variable DSHOW_CAMERA<N> names; Click() grabs it as a bottom-up frame, as a DirectShow grabber hands it.
+// A camera is held by one Capture at a time, until Dispose.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -15,7 +16,10 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
         /// the frame is handed in the layout that the caller's Bitmap reads.</summary>
         private static readonly PixelFormat layout = ReadsFourBytes() ? PixelFormat.Format32bppRgb : PixelFormat.Format24bppRgb;
 
+        private static readonly System.Collections.Generic.HashSet<int> open = new System.Collections.Generic.HashSet<int>();
+
         private readonly string source;
+        private readonly int device;
 
         public int Width { get; private set; }
         public int Height { get; private set; }
@@ -26,6 +30,10 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
             source = Environment.GetEnvironmentVariable("DSHOW_CAMERA" + device);
             if (string.IsNullOrEmpty(source) || !File.Exists(source))
                 throw new COMException("No video capture device " + device);
+            lock (open)
+                if (!open.Add(device))
+                    throw new COMException("Video capture device " + device + " is in use");
+            this.device = device;
             Width = width;
             Height = height;
             Stride = (width * Image.GetPixelFormatSize(layout) / 8 + 3) & ~3;
@@ -64,6 +72,7 @@ namespace Lorrara.EVDERIX.Camera.DirectShow
 
         public void Dispose()
         {
+            lock (open) open.Remove(device);
         }
     }
 }
