@@ -93,8 +93,7 @@ namespace Lorrara.EVDERIX.RFID.WelteTraRF1000
                     break;
                 case ReaderEventKind.Closed:
                     {
-                        // Only a network close calls Close, which throws only if state bit
-                        // 0x00040000 is set; state is never set in this class.
+                        // Only a network close calls Close, which releases the reader's socket.
                         if (e.CloseType == CloseType.NetworkClosed)
                         {
                             Close();
@@ -232,6 +231,8 @@ namespace Lorrara.EVDERIX.RFID.WelteTraRF1000
             {
                 throw new InvalidOperationException("ClosingWhileCreatingHandle");
             }
+
+            reader.Close(CloseType.Close);
         }
 
         internal bool GetState(int flag)
